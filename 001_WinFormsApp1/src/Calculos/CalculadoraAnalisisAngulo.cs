@@ -38,18 +38,18 @@ public static class CalculadoraAnalisisAngulo
         double? valorEvaluado = fueraDelCero ? desviacion : porcentaje;
         double objetivo = fueraDelCero ? ErrorCeroBueno : PorcentajeBueno;
         double aceptable = fueraDelCero ? ErrorCeroRegular : PorcentajeRegular;
-        // Both limits are inclusive, so a value equal to objetivo rates Buena.
+        // Both limits are inclusive, so a value equal to objetivo rates Bueno.
         var calidad = valorEvaluado is null ? CalidadAngulo.SinValorar
-            : valorEvaluado <= objetivo ? CalidadAngulo.Buena
+            : valorEvaluado <= objetivo ? CalidadAngulo.Bueno
             : valorEvaluado <= aceptable ? CalidadAngulo.Regular
-            : CalidadAngulo.Mala;
+            : CalidadAngulo.Malo;
         return new AnalisisAngulo(
             Muestras: angulos.Length,
-            MediaGrados: media,
-            MinimoGrados: angulos.Min(),
-            MaximoGrados: angulos.Max(),
-            DesviacionGrados: desviacion,
-            PorcentajeSobreMedia: porcentaje,
+            Media: media,
+            Minimo: angulos.Min(),
+            Maximo: angulos.Max(),
+            Error: desviacion,
+            PorcentajeError: porcentaje,
             Calidad: calidad);
     }
 }

@@ -97,7 +97,7 @@ public static class ProtocoloAngulo
         if (partes.Length != 2 ||
             !uint.TryParse(partes[0], NumberStyles.None, ci, out uint sensorMs) ||
             !double.TryParse(partes[1], NumberStyles.Float, ci, out var angulo) ||
-            !double.IsFinite(angulo))
+            double.IsNaN(angulo) || double.IsInfinity(angulo))
             return false;
 
         // The old format has no quality data, so it is always marked valid with zero counters, and
