@@ -488,7 +488,7 @@ namespace WinFormsApp1.Servicios
             _timerTimeout = _entorno.CrearTemporizador(1000, () =>
             {
                 if (!EstaStreamingActivo) return;
-                long ultimaTicks = Volatile.Read(in _ultimaRecepcionTicks);
+                long ultimaTicks = Volatile.Read(ref _ultimaRecepcionTicks);
                 var ultimaRecepcion = new DateTime(ultimaTicks, DateTimeKind.Utc);
                 double elapsedMs = (DateTime.UtcNow - ultimaRecepcion).TotalMilliseconds;
                 // Example: opened at t=0 with no line by t=10 s, it disconnects. After the first

@@ -157,7 +157,7 @@ internal sealed class MenuConexionBluetooth : IDisposable
 
     private void ActualizarEquipo(DispositivoSerie equipo)
     {
-        if (!equipo.EsHeelMetrics)
+        if (!equipo.EsIxveRen)
             return;
 
         if (_equipos.TryGetValue(equipo.Direccion, out var actual))
@@ -181,7 +181,7 @@ internal sealed class MenuConexionBluetooth : IDisposable
         var item = new ToolStripMenuItem(equipo.Nombre.Replace("&", "&&"))
         {
             Tag = equipo,
-            Font = equipo.EsHeelMetrics ? _negrita : Item.Font,
+            Font = equipo.EsIxveRen ? _negrita : Item.Font,
             Checked = _fuente.EsDispositivoBluetoothActual(equipo.Direccion)
                 || equipo.Puerto != 0 && _fuente.EsPuertoBluetoothActual(equipo.Puerto),
             ToolTipText = $"{(equipo.Enlazado ? Textos.ConectarEquipo : Textos.EnlazarYConectarEquipo)} · {equipo.Direccion:X12}",
@@ -221,7 +221,7 @@ internal sealed class MenuConexionBluetooth : IDisposable
     private static int CompararEquipos(DispositivoSerie primero, DispositivoSerie segundo)
     {
         // HeelMetrics devices sort first, then by name, ignoring case, in the current culture.
-        int heelmetrics = segundo.EsHeelMetrics.CompareTo(primero.EsHeelMetrics);
+        int heelmetrics = segundo.EsIxveRen.CompareTo(primero.EsIxveRen);
         return heelmetrics != 0
             ? heelmetrics
             : StringComparer.CurrentCultureIgnoreCase.Compare(primero.Nombre, segundo.Nombre);
