@@ -18,14 +18,14 @@ namespace WinFormsApp1
             tableLayoutPanel4.SuspendLayout();
             try
             {
-                groupBox2.Padding = new Padding(this.Unidades(8), this.Unidades(4), this.Unidades(8), this.Unidades(4));
+                groupBox2.Padding = new Padding(Escalado.Unidades(this, 8), Escalado.Unidades(this, 4), Escalado.Unidades(this, 8), Escalado.Unidades(this, 4));
                 tableLayoutPanel4.BackColor = Color.White;
                 tableLayoutPanel4.Margin = Padding.Empty;
                 tableLayoutPanel4.CellBorderStyle = TableLayoutPanelCellBorderStyle.None;
-                tableLayoutPanel4.ColumnStyles[0] = new ColumnStyle(SizeType.Absolute, this.Unidades(44));
+                tableLayoutPanel4.ColumnStyles[0] = new ColumnStyle(SizeType.Absolute, Escalado.Unidades(this, 44));
                 tableLayoutPanel4.ColumnStyles[1] = new ColumnStyle(SizeType.Percent, 50F);
                 tableLayoutPanel4.ColumnStyles[2] = new ColumnStyle(SizeType.Percent, 50F);
-                tableLayoutPanel4.RowStyles[0] = new RowStyle(SizeType.Absolute, this.Unidades(22));
+                tableLayoutPanel4.RowStyles[0] = new RowStyle(SizeType.Absolute, Escalado.Unidades(this, 22));
                 for (int i = 1; i < tableLayoutPanel4.RowCount; i++)
                     tableLayoutPanel4.RowStyles[i] = new RowStyle(SizeType.Percent, 1F);
                 label7.Text = Textos.LblRango.TrimEnd(':');
@@ -42,12 +42,12 @@ namespace WinFormsApp1
                     if (c is Label l)
                     {
                         l.AutoSize = false; l.Dock = DockStyle.Fill; l.Margin = Padding.Empty;
-                        l.Font = l.Fuente(_fuenteLabelCampo); l.ForeColor = Color.FromArgb(75, 85, 98);
+                        l.Font = Escalado.Fuente(l, _fuenteLabelCampo); l.ForeColor = Color.FromArgb(75, 85, 98);
                         l.TextAlign = ContentAlignment.MiddleCenter;
                     }
                     else if (c is TextBox t)
                     {
-                        t.Font = t.Fuente(fila >= 5 ? _fuenteConsolas9 : _fuenteConsolas10); t.Margin = new Padding(this.Unidades(6), 0, this.Unidades(6), 0);
+                        t.Font = Escalado.Fuente(t, fila >= 5 ? _fuenteConsolas9 : _fuenteConsolas10); t.Margin = new Padding(Escalado.Unidades(this, 6), 0, Escalado.Unidades(this, 6), 0);
                         t.Anchor = AnchorStyles.Left | AnchorStyles.Right;
                         t.Height = t.PreferredHeight;
                         t.ForeColor = Color.FromArgb(40, 47, 56);
@@ -72,13 +72,13 @@ namespace WinFormsApp1
             int filasDatos = tableLayoutPanel4.RowStyles.Cast<RowStyle>().Skip(1).Count(f => f.Height > 0);
             float altoFilaDatos = (tableLayoutPanel4.ClientSize.Height - tableLayoutPanel4.RowStyles[0].Height) / Math.Max(1, filasDatos);
             // The smaller font is used only when Vista is null and a row is under 20 units.
-            Font fuente = Vista == null && altoFilaDatos < this.Unidades(20) ? _fuenteConsolas9 : _fuenteConsolas10;
+            Font fuente = Vista == null && altoFilaDatos < Escalado.Unidades(this, 20) ? _fuenteConsolas9 : _fuenteConsolas10;
             foreach (TextBox t in tableLayoutPanel4.Controls.OfType<TextBox>())
             {
                 int fila = tableLayoutPanel4.GetRow(t);
                 // Only data rows 1 to 4 are resized, since summary rows keep Consolas 9. The
                 // comparison avoids reassigning an unchanged font.
-                if (fila >= 1 && fila <= 4 && t.Font != fuente) t.Font = t.Fuente(fuente);
+                if (fila >= 1 && fila <= 4 && t.Font != fuente) t.Font = Escalado.Fuente(t, fuente);
             }
         }
 
@@ -144,7 +144,7 @@ namespace WinFormsApp1
             if (_celdasFueraDeRango.Contains((e.Column, e.Row)))
             {
                 Rectangle r = e.CellBounds;
-                int margen = this.Unidades(3);
+                int margen = Escalado.Unidades(this, 3);
                 r.Inflate(-margen, -margen);
                 // A negative inflate can leave an empty rectangle in a very small cell, and then
                 // nothing is filled.
@@ -234,12 +234,12 @@ namespace WinFormsApp1
             rb.FlatAppearance.BorderSize = 1;
             if (rb.Checked)
             {
-                rb.Font = rb.Fuente(_fuenteRBNegrita);
+                rb.Font = Escalado.Fuente(rb, _fuenteRBNegrita);
                 rb.ForeColor = Color.White;
             }
             else
             {
-                rb.Font = rb.Fuente(_fuenteRBNormal);
+                rb.Font = Escalado.Fuente(rb, _fuenteRBNormal);
                 rb.FlatAppearance.BorderColor = Color.DimGray;
                 rb.ForeColor = Color.Black;
             }
@@ -452,7 +452,7 @@ namespace WinFormsApp1
         {
             RadioButton? rb = BotonDeSerie(idSerie);
             if (rb == null) return;
-            rb.Font = rb.Fuente(_fuenteRBNegrita);
+            rb.Font = Escalado.Fuente(rb, _fuenteRBNegrita);
             rb.ForeColor = Color.White;
             rb.Invalidate();
         }
@@ -465,13 +465,13 @@ namespace WinFormsApp1
                 if (NombreSerieDesdeRadio(rb) == idActivo)
                 {
                     rb.ForeColor = Color.White;
-                    rb.Font = rb.Fuente(_fuenteRBNegrita);
+                    rb.Font = Escalado.Fuente(rb, _fuenteRBNegrita);
                     rb.Enabled = true;
                 }
                 else
                 {
                     rb.ForeColor = Color.FromArgb(150, 150, 150);
-                    rb.Font = rb.Fuente(_fuenteRBNormal);
+                    rb.Font = Escalado.Fuente(rb, _fuenteRBNormal);
                     rb.Enabled = false;
                 }
             }
@@ -484,7 +484,7 @@ namespace WinFormsApp1
                 rb.Enabled = true;
                 // Styling is restored from each button's own Checked state.
                 rb.ForeColor = rb.Checked ? Color.White : Color.Black;
-                rb.Font = rb.Fuente(rb.Checked ? _fuenteRBNegrita : _fuenteRBNormal);
+                rb.Font = Escalado.Fuente(rb, rb.Checked ? _fuenteRBNegrita : _fuenteRBNormal);
             }
         }
 
@@ -508,6 +508,11 @@ namespace WinFormsApp1
             }
         }
 
+        [DllImport("user32.dll", EntryPoint = "AdjustWindowRectExForDpi", SetLastError = true)]
+        [return: MarshalAs(UnmanagedType.Bool)]
+        private static extern bool AjustarRectanguloVentana(ref RectanguloVentana rectangulo, int estilo,
+            [MarshalAs(UnmanagedType.Bool)] bool menu, int estiloExtendido, uint dpi);
+
         private void ActualizarMarcoMaximizado(nint ventana = default)
         {
             // With no handle given, the form's own window picks the monitor.
@@ -519,21 +524,13 @@ namespace WinFormsApp1
             CreateParams p = CreateParams;
             // On failure the call throws with the last Win32 error rather than setting
             // MaximizedBounds from an unadjusted rectangle.
-            if (!AjustarRectanguloVentana(ref reservado, p.Style, false, p.ExStyle, (uint)DeviceDpi))
+            if (!AjustarRectanguloVentana(ref reservado, p.Style, false, p.ExStyle, (uint)Escalado.Dpi))
                 throw new Win32Exception(Marshal.GetLastWin32Error());
             // MaximizedBounds is relative to the monitor, so the monitor origin is subtracted.
             // Example: taskbar 40 px wide on the left of a monitor at 0 gives area.Left 40, so the
             // left edge is 40 plus the adjusted Izquierda.
             MaximizedBounds = new Rectangle(area.Left - pantalla.Bounds.Left + reservado.Izquierda,
                 area.Top - pantalla.Bounds.Top + reservado.Arriba, reservado.Derecha - reservado.Izquierda, reservado.Abajo - reservado.Arriba);
-        }
-
-        protected override void OnDpiChanged(DpiChangedEventArgs e)
-        {
-            base.OnDpiChanged(e);
-            // A DPI change alters the frame thickness passed through DeviceDpi, so the maximized
-            // bounds are recomputed.
-            ActualizarMarcoMaximizado();
         }
     }
 }

@@ -1,11 +1,8 @@
-using HeelMetrics;
 using System;
 using System.Drawing;
 using System.Linq;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
-using WinFormsApp1.Datos;
-using WinFormsApp1.Datos.Session;
 using WinFormsApp1.Servicios;
 using WinFormsApp1.UI;
 
@@ -31,25 +28,25 @@ namespace WinFormsApp1
         #region Idioma (English)
         private void CrearSelectorIdioma(ContextMenuStrip ctxConfig)
         {
-            var mEs = new ToolStripMenuItem(Textos.ConfigIdiomaEspanol)
+            var mEs = new ToolStripMenuItem("Español")
             {
-                Checked = Textos.Actual == Idioma.Espanol,
+                Checked = Textos.Actual == Idioma.Español,
             };
-            var mEn = new ToolStripMenuItem(Textos.ConfigIdiomaIngles)
+            var mEn = new ToolStripMenuItem("English")
             {
-                Checked = Textos.Actual == Idioma.Ingles,
+                Checked = Textos.Actual == Idioma.English,
             };
             void Cambiar(Idioma idioma)
             {
                 // Choosing the language that is already active saves nothing and shows no message.
                 if (Textos.Actual == idioma) return;
                 Textos.Guardar(idioma);
-                mEs.Checked = idioma == Idioma.Espanol;
-                mEn.Checked = idioma == Idioma.Ingles;
+                mEs.Checked = idioma == Idioma.Español;
+                mEn.Checked = idioma == Idioma.English;
                 MessageBox.Show(Textos.CambioIdioma, Textos.MenuIdioma, MessageBoxButtons.OK, MessageBoxIcon.Information);
             }
-            mEs.Click += (_, _) => Cambiar(Idioma.Espanol);
-            mEn.Click += (_, _) => Cambiar(Idioma.Ingles);
+            mEs.Click += (_, _) => Cambiar(Idioma.Español);
+            mEn.Click += (_, _) => Cambiar(Idioma.English);
             ctxConfig.Items.Add(new ToolStripSeparator());
             // A disabled item acts as a heading above the two language options.
             ctxConfig.Items.Add(new ToolStripMenuItem(Textos.MenuIdioma) { Enabled = false });
@@ -100,22 +97,22 @@ namespace WinFormsApp1
             // of 200 with a 36 column gives 164. Math.Max keeps the result at least 1 when the box
             // is too narrow.
             int LargoRecortadoUnidades() => Math.Max(1, caja.ClientSize.Width
-                - Math.Max(this.Unidades(36), TextRenderer.MeasureText(unidad.Text, unidad.Font).Width + this.Unidades(8)));
+                - Math.Max(Escalado.Unidades(this, 36), TextRenderer.MeasureText(unidad.Text, unidad.Font).Width + Escalado.Unidades(this, 8)));
 
             void Ajustar()
             {
                 // Keeps the border at least one pixel even if scaling rounds it to zero.
-                int borde = Math.Max(1, this.Unidades(1));
-                int paddingHorizontalInterior = this.Unidades(3);
+                int borde = Math.Max(1, Escalado.Unidades(this, 1));
+                int paddingHorizontalInterior = Escalado.Unidades(this, 3);
                 int etH = etiqueta.PreferredHeight;
                 // Caption height plus text box height, a Unidades(6) gap and one border width.
                 int totalH = etH + tb.PreferredHeight
-                    + this.Unidades(6) + borde;
+                    + Escalado.Unidades(this, 6) + borde;
                 // Setting Height raises Layout again, which calls Ajustar again. Because of the
                 // equality checks, that second pass changes nothing and the loop stops.
                 if (caja.Height != totalH) caja.Height = totalH;
                 if (caja.MinimumSize.Height != totalH) caja.MinimumSize = new Size(0, totalH);
-                etiqueta.Location = new Point(this.Unidades(8), 0);
+                etiqueta.Location = new Point(Escalado.Unidades(this, 8), 0);
                 // The frame's top edge runs through the vertical middle of the caption.
                 // DibujarBordesEtiquetados repeats this calculation, so both must stay the same.
                 int etiquetaCentro = etH / 2;
@@ -126,9 +123,9 @@ namespace WinFormsApp1
                 // separator.
                 interior.Bounds = new Rectangle(
                     altoCycle,
-                    etH + this.Unidades(2),
+                    etH + Escalado.Unidades(this, 2),
                     Math.Max(0, largoCycle - altoCycle),
-                    tb.PreferredHeight + Math.Max(1, this.Px(2)));
+                    tb.PreferredHeight + Math.Max(1, Escalado.Px(this, 2)));
                 // The unit label starts one pixel right of the separator and one pixel below the
                 // top line. It is two pixels shorter than the remaining space, so the separator
                 // and border stay visible. It covers the same area that the paint handler fills
@@ -233,6 +230,35 @@ namespace WinFormsApp1
 
             Ajustar();
             return caja;
+        }
+
+        private static void EnfocarTextBoxNumerico(TextBox tb)
+        {
+            if (tb.CanFocus) tb.Focus();
+        }
+
+        // El color del marco depende de tb.Focused: el contenedor se repinta al cambiar el foco.
+        private static void TbNumerico_GotFocus(object? sender, EventArgs e) => (sender as Control)?.Parent?.Invalidate();
+
+        private static void TbNumerico_LostFocus(object? sender, EventArgs e) => (sender as Control)?.Parent?.Invalidate();
+
+        private static void ExpandirCampoNumericoAlContenedor(object? sender, EventArgs e)
+        {
+            if (sender is not Control contenedor) return;
+            foreach (TextBox tb in contenedor.Controls.OfType<TextBox>())
+                tb.Width = Math.Max(0, contenedor.ClientSize.Width - contenedor.Padding.Right - tb.Left);
+        }
+
+        private static void PintarCampoNumericoPlanoBMP(object? sender, PaintEventArgs e)
+        {
+            if (sender is not TextBox tb) return;
+            using var borde = new Pen(tb.BackColor);
+            e.Graphics.DrawRectangle(borde, 0, 0, tb.Width - 1, tb.Height - 1);
+        }
+
+        private static void EstilizarMarcoTextBoxMinimalista(object? sender, EventArgs e)
+        {
+            if (sender is TextBox tb) tb.BorderStyle = BorderStyle.None;
         }
 
         #endregion

@@ -1,5 +1,3 @@
-using WinFormsApp1.Analisis;
-using WinFormsApp1.Backend;
 using WinFormsApp1.Calculos;
 using WinFormsApp1.Modelos;
 using WinFormsApp1.Servicios;
@@ -76,13 +74,28 @@ public partial class Form1
             Alignment = ToolStripItemAlignment.Right
         };
         // Language names stay in their own language whatever the current one is.
-        var mEs = new ToolStripMenuItem("Español") { Checked = Textos.Actual == Idioma.Es };
-        var mEn = new ToolStripMenuItem("English") { Checked = Textos.Actual == Idioma.En };
-        mEs.Click += (_, _) => AplicarIdioma(Idioma.Es);
-        mEn.Click += (_, _) => AplicarIdioma(Idioma.En);
+        var mEs = new ToolStripMenuItem("Español") { Checked = Textos.Actual == Idioma.Español };
+        var mEn = new ToolStripMenuItem("English") { Checked = Textos.Actual == Idioma.English };
+        mEs.Click += (_, _) => AplicarIdioma(Idioma.Español);
+        mEn.Click += (_, _) => AplicarIdioma(Idioma.English);
         menuIdioma.DropDownItems.Add(mEs);
         menuIdioma.DropDownItems.Add(mEn);
         menuStrip1.Items.Add(menuIdioma);
+    }
+
+    /// <summary>
+    /// Guarda el idioma elegido, mueve la marca del menú y avisa de que se aplica al reiniciar.
+    /// </summary>
+    private void AplicarIdioma(Idioma idioma)
+    {
+        if (Textos.Actual == idioma) return;
+        Textos.Guardar(idioma);
+        string elegido = idioma == Idioma.Español ? "Español" : "English";
+        foreach (ToolStripMenuItem opcion in menuStrip1.Items.OfType<ToolStripMenuItem>()
+                     .SelectMany(m => m.DropDownItems.OfType<ToolStripMenuItem>())
+                     .Where(o => o.Text is "Español" or "English"))
+            opcion.Checked = opcion.Text == elegido;
+        MessageBox.Show(Textos.CambioIdioma, Textos.MenuIdioma, MessageBoxButtons.OK, MessageBoxIcon.Information);
     }
 
     private void Form1_Load(object sender, EventArgs e)
@@ -134,7 +147,7 @@ public partial class Form1
             ConstruirMenuIdioma();
 
             ConfigurarGraficaEstilo();
-            EscalarItemsToolbar(96, DeviceDpi);
+            EscalarItemsToolbar(96, Escalado.Dpi);
 
             _grafica = new GestorGrafica(formsPlot1);
             formsPlot1.MouseDown += FormsPlot1_MouseDown;
@@ -466,7 +479,7 @@ public partial class Form1
         {
             // WD is computed before W is replaced by the mean, so it sees the project as it was on
             // entry.
-            double? wd = CalculadoraResultados.Wd(_sesion.Proyecto).WD;
+            double? wd = CalculadoraResultados.Wd(_sesion.Proyecto).media;
             _sesion.Proyecto.W = _sesion.Proyecto.MediaW();
             _sesion.Proyecto.WD = wd;
 

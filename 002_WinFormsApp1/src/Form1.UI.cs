@@ -33,7 +33,7 @@ namespace WinFormsApp1
             BTN_MEDICION.Enabled = proyecto && !midiendo;
             BTN_RESULT.Enabled = proyecto && !midiendo;
             Serie? actual = SerieActiva();
-            bool serieCerrada = actual?.Estado == EstadoSerie.Cerrada;
+            bool serieCerrada = actual?.Estado == EstadoSerie.Completa;
             // Play is enabled both from Idle (start) and from Pausada (resume).
             BTN_PLAY.Enabled = proyecto && (nuevo == EstadoUI.Idle || nuevo == EstadoUI.Pausada);
             BTN_PAUSE.Enabled = proyecto && nuevo == EstadoUI.Midiendo;
@@ -200,12 +200,12 @@ namespace WinFormsApp1
                 {
                     switch (estado)
                     {
-                        case BluetoothReal.EstadoConexion.Cable:
+                        case BluetoothReal.EstadoConexion.PorCable:
                             _lblConexion.Image = Properties.Resources.icono_cable;
                             _lblConexion.Text = Textos.Cable;
                             _lblConexion.ForeColor = Color.FromArgb(0, 130, 0);
                             break;
-                        case BluetoothReal.EstadoConexion.Bluetooth:
+                        case BluetoothReal.EstadoConexion.PorBluetooth:
                             _lblConexion.Image = Properties.Resources.icono_bt;
                             _lblConexion.Text = Textos.Bluetooth;
                             _lblConexion.ForeColor = Color.FromArgb(0, 130, 0);
@@ -398,7 +398,7 @@ namespace WinFormsApp1
         private void ConfigurarGraficaEstilo()
         {
             var plot = formsPlot1.Plot;
-            AjustarEscalaGrafica(DeviceDpi);
+            AjustarEscalaGrafica(Escalado.Dpi);
 
             plot.FigureBackground.Color = ScottPlot.Color.FromHex("#FFFFFF");
             plot.DataBackground.Color = ScottPlot.Color.FromHex("#FAFAFA");
@@ -559,7 +559,7 @@ namespace WinFormsApp1
                     continue;
                 bool destacando = puedeSeleccionar || serie.Id == activaId;
                 // Detenida series are drawn capped and never get the explicit 1f opacity.
-                bool capeado = serie.Estado == EstadoSerie.Detenida;
+                bool capeado = serie.Estado == EstadoSerie.Pausada;
                 _grafica.CrearOActualizarSerie(serie, FiltroActivo, destacando,
                     capeado, puedeSeleccionar && !capeado ? 1f : null);
             }

@@ -8,6 +8,82 @@ namespace WinFormsApp1
 {
     public partial class Form1 : UI.FormularioBase
     {
+        /// <summary>Duración de una serie en segundos: el "60s" del diseñador y la de la fuente.</summary>
+        private const double SEGUNDOS_SERIE = 60;
+        // Proporciones del diseño: panel lateral 402 de 1260, datos 55 % de su alto y, de ellos,
+        // los campos W/WD 150 de 340.
+        private const double PROPORCION_SPLIT_INICIAL = 0.32;
+        private const double PROPORCION_DATOS_LATERALES = 0.55;
+        private const double PROPORCION_CAMPOS_WWD = 0.44;
+        private const int WM_SYSCOMMAND = 0x0112;
+        private const int WM_DEVICECHANGE = 0x0219;
+
+        private readonly Servicios.SesionProyecto _sesion = new();
+        private readonly Servicios.ServicioMedicion _medicion;
+        private readonly Servicios.IFuenteDatos _fuenteDatos;
+        private readonly string? _rutaInicial;
+        private UI.GestorGrafica? _grafica;
+        private UI.EstadoUI _estadoUI;
+        private UI.FormVelas? _ventanaVelas;
+        private UI.FormAnalisis? _ventanaAnalisis;
+        private UI.MenuConexionBluetooth? _menuConexion;
+        private UI.IndicadorCalidadAngulo? _indicadorCalidad;
+        private ToolStripMenuItem? _menuVelas, _menuAnalisis, _menuFiltro, _menuEscala;
+        private ToolStripButton? _btnDatosBarco;
+        private readonly UI.TextBoxConPlaceholder _txtLoa = new(), _txtLcf = new();
+        private ScottPlot.Plottables.Text? _txtEstribor, _txtBabor;
+        /// <summary>Barra de título propia de la ventana; null hasta que exista.</summary>
+        private Control? _barraTitulo;
+
+        private readonly ToolStripStatusLabel _lblConexion = new(), _lblDispositivoConectado = new(), _lblBateria = new(),
+            _lblTemp = new(), _lblFiltro = new(), _lblVela = new(), _lblModelo = new(), _lblFecha = new();
+        private readonly ToolStripSeparator _sepFiltro = new(), _sepVelaModelo = new(), _sepModeloFecha = new();
+
+        private readonly System.Windows.Forms.Timer _timerRender = new() { Interval = 100 };
+        private readonly System.Windows.Forms.Timer _timerAutoguardado = new() { Interval = 2000 };
+        private readonly System.Windows.Forms.Timer _timerFecha = new() { Interval = 60000 };
+        private readonly System.Diagnostics.Stopwatch _swMuestras = new();
+        private readonly System.Diagnostics.Stopwatch _swThrottleRender = System.Diagnostics.Stopwatch.StartNew();
+        private long _ultimoRenderMs;
+
+        private readonly Dictionary<string, RadioButton> _botonesCero = [];
+        private readonly HashSet<(int Columna, int Fila)> _celdasFueraDeRango = [];
+        private bool _hayCambiosPendientes, _ultimoFuera, _cambiandoSeleccion, _refrescandoWWd,
+            _ajustandoPanelLateral, _ajustandoSplitterPorCodigo, _formularioYaMostrado;
+        private double? _altoCamposReferencia;
+
+        /// <param name="rutaInicial">Proyecto .heel que se abre al cargar la ventana, si lo hay.</param>
+        /// <param name="simulador">Mide con el simulador del sensor en lugar del sensor real.</param>
+        public Form1(string? rutaInicial = null, bool simulador = false)
+        {
+            InitializeComponent();
+            _rutaInicial = rutaInicial;
+            var entorno = new UI.EntornoWinForms(this);
+            _fuenteDatos = simulador ? new Servicios.SimuladorBluetooth(entorno) : new Servicios.BluetoothReal(entorno);
+            _fuenteDatos.DuracionSerie = SEGUNDOS_SERIE;
+            _medicion = new Servicios.ServicioMedicion(_sesion, _fuenteDatos);
+            ConfigurarStatusBar();
+            ConectarLogicaEventos();
+            if (_fuenteDatos is Servicios.BluetoothReal bluetooth)
+            {
+                _menuConexion = new UI.MenuConexionBluetooth(this, bluetooth);
+                menuStrip1.Items.Add(_menuConexion.Item);
+            }
+            UI.Escalado.AplicarDpi(this);
+            HandleCreated += (_, _) => _fuenteDatos.IniciarStreaming();
+            Shown += (_, _) =>
+            {
+                _formularioYaMostrado = true;
+                AplicarProporcionAlSplitter();
+            };
+            FormClosed += (_, _) =>
+            {
+                _fuenteDatos.DetenerStreaming();
+                _fuenteDatos.Dispose();
+                _menuConexion?.Dispose();
+            };
+        }
+
         private System.Windows.Forms.Panel EmbellecerCampoNumerico(TextBox tb, Label etiqueta, string texto, Label unidad) // rótulo + unidad alrededor del TextBox. Devuelve el wrapper que se inserta donde estaba el TextBox.
         {
             tb.BorderStyle = System.Windows.Forms.BorderStyle.None; // el propio wrapper pinta el marco
@@ -74,6 +150,63 @@ namespace WinFormsApp1
             ColocarPiezasCampo(caja, interior, etiqueta, unidad);
             return caja;
         }
+
+        /// <summary>
+        /// X donde empieza la columna de la unidad: tan ancha como 36 unidades o como su texto más 8.
+        /// </summary>
+        private int InicioUnidadCampo(Panel caja, Label unidad) => Math.Max(1, caja.ClientSize.Width
+            - Math.Max(UI.Escalado.Unidades(this, 36), TextRenderer.MeasureText(unidad.Text, unidad.Font).Width + UI.Escalado.Unidades(this, 8)));
+
+        /// <summary>
+        /// Rótulo arriba a la izquierda, sobre la línea superior del marco; debajo, el TextBox hasta la
+        /// columna de la unidad, que ocupa la derecha de la caja.
+        /// </summary>
+        private void ColocarPiezasCampo(Panel caja, Panel interior, Label etiqueta, Label unidad)
+        {
+            var tb = (TextBox)interior.Controls[0];
+            int borde = Math.Max(1, UI.Escalado.Unidades(this, 1));
+            int altoEtiqueta = etiqueta.PreferredHeight;
+            int alto = altoEtiqueta + tb.PreferredHeight + UI.Escalado.Unidades(this, 6) + borde;
+            // Changing Height raises Layout again; the second pass finds nothing to change.
+            if (caja.Height != alto) caja.Height = alto;
+            if (caja.MinimumSize.Height != alto) caja.MinimumSize = new Size(0, alto);
+            etiqueta.Location = new Point(UI.Escalado.Unidades(this, 8), 0);
+            int inicioUnidad = InicioUnidadCampo(caja, unidad);
+            interior.Padding = new Padding(UI.Escalado.Unidades(this, 3), 0, UI.Escalado.Unidades(this, 3), 0);
+            interior.Bounds = new Rectangle(borde, altoEtiqueta + UI.Escalado.Unidades(this, 2),
+                Math.Max(0, inicioUnidad - borde), tb.PreferredHeight + Math.Max(1, UI.Escalado.Px(this, 2)));
+            // The unit sits inside the frame, one pixel clear of the separator and of the borders.
+            int centroEtiqueta = altoEtiqueta / 2;
+            unidad.Bounds = new Rectangle(inicioUnidad + 1, centroEtiqueta + 1,
+                Math.Max(0, caja.ClientSize.Width - inicioUnidad - 2), Math.Max(0, alto - centroEtiqueta - 2));
+            caja.Invalidate();
+        }
+
+        /// <summary>
+        /// Marco de la caja, abierto detrás del rótulo, con la columna de la unidad separada; azul
+        /// mientras el TextBox tiene el foco.
+        /// </summary>
+        private void PintarMarcoCampo(PaintEventArgs e, Panel caja, TextBox tb, Label unidad, Color fondoUnidad)
+        {
+            Label etiqueta = caja.Controls.OfType<Label>().First(l => l != unidad);
+            int centroEtiqueta = etiqueta.PreferredHeight / 2;
+            var r = new Rectangle(0, centroEtiqueta, caja.ClientSize.Width - 1, caja.ClientSize.Height - centroEtiqueta - 1);
+            if (r.Width <= 0 || r.Height <= 0) return;
+            int inicioUnidad = InicioUnidadCampo(caja, unidad);
+            using (var fondo = new SolidBrush(fondoUnidad))
+                e.Graphics.FillRectangle(fondo, inicioUnidad + 1, centroEtiqueta + 1, Math.Max(0, r.Right - inicioUnidad - 1), Math.Max(0, r.Height - 1));
+            using (var separador = new Pen(Color.FromArgb(212, 217, 223)))
+                e.Graphics.DrawLine(separador, inicioUnidad, centroEtiqueta + 1, inicioUnidad, r.Bottom - 1);
+            using var marco = new Pen(tb.Focused ? Color.FromArgb(0, 120, 215) : Color.FromArgb(180, 185, 190));
+            e.Graphics.DrawLines(marco, [
+                new Point(etiqueta.Left, centroEtiqueta),
+                new Point(r.Left, centroEtiqueta),
+                new Point(r.Left, r.Bottom),
+                new Point(r.Right, r.Bottom),
+                new Point(r.Right, centroEtiqueta),
+                new Point(etiqueta.Right, centroEtiqueta)
+            ]);
+        }
         protected override void WndProc(ref Message m)
         {
             // The guard is needed because this message can arrive while the window handle is being
@@ -133,15 +266,15 @@ namespace WinFormsApp1
             // untouched.
             if (!_fuenteDatos.EstaStreamingActivo) { MessageBox.Show(Servicios.Textos.SinSensor, Servicios.Textos.TitSensorNoConectado, MessageBoxButtons.OK, MessageBoxIcon.Warning); return; } // avisa antes de arrancar el cronómetro
             // La serie seleccionada ya tenía medición → confirmación para limpiarla y volver a empezar (sustituye, no apila).
-            if (b.Estado == Modelos.EstadoSerie.Guardada && MessageBox.Show(Servicios.Textos.SerieYaTieneDatos(b.Id), Servicios.Textos.TitSerieConDatos, MessageBoxButtons.OKCancel, MessageBoxIcon.Question) != DialogResult.OK) return;
+            if (b.Estado == Modelos.EstadoSerie.Completa && MessageBox.Show(Servicios.Textos.SerieYaTieneDatos(b.Id), Servicios.Textos.TitSerieConDatos, MessageBoxButtons.OKCancel, MessageBoxIcon.Question) != DialogResult.OK) return;
             // The model and the chart are both cleared before Iniciar, so a repeat measurement
             // replaces the stored samples instead of appending to them.
-            if (b.Estado == Modelos.EstadoSerie.Guardada) { b.Limpiar(); _grafica?.BorrarSerie(b.Id, true); ActualizarTextBoxMedia(b); ActualizarMarcaBoton(b); }
+            if (b.Estado == Modelos.EstadoSerie.Completa) { b.Limpiar(); _grafica?.BorrarSerie(b.Id, true); ActualizarTextBoxMedia(b); ActualizarMarcaBoton(b); }
             // Play tras Pausa = CONTINUAR la misma medición; en cualquier otro caso, una medición nueva desde cero.
-            if (_estadoUI == UI.EstadoUI.Pausada) _medicion.Iniciar(b, continuar: true);
+            if (_estadoUI == UI.EstadoUI.Pausada) _medicion.Iniciar(b, reanudar: true);
             else
             {
-                _medicion.Iniciar(b, continuar: false);
+                _medicion.Iniciar(b, reanudar: false);
                 _grafica?.PrepararNuevaSerie(b.Id);
                 LBL_TIME.Text = $"{SEGUNDOS_SERIE:00}s";
             }
@@ -184,7 +317,7 @@ namespace WinFormsApp1
             }
             // Any other combination, such as Midiendo, or Idle with an unsaved series, falls
             // through and does nothing.
-            if (_estadoUI == UI.EstadoUI.Idle && b.Estado == Modelos.EstadoSerie.Guardada)  // eliminar serie finalizada
+            if (_estadoUI == UI.EstadoUI.Idle && b.Estado == Modelos.EstadoSerie.Completa)  // eliminar serie finalizada
             {
                 if (MessageBox.Show(Servicios.Textos.EliminarRegistrados(b.Id), Servicios.Textos.TitEliminarSerie, MessageBoxButtons.OKCancel, MessageBoxIcon.Warning) != DialogResult.OK) return;
                 _grafica?.BorrarSerie(b.Id, true);
@@ -264,7 +397,7 @@ namespace WinFormsApp1
             var s = SerieActiva();
             // Partial data is dropped only if the active series was actually measuring. A finished
             // series is left intact.
-            if (s != null && s.Estado == Modelos.EstadoSerie.Midiendo) { _fuenteDatos.DetenerGrabacion(); _grafica?.BorrarSerie(s.Id, true); s.Limpiar(); ActualizarTextBoxMedia(s); ActualizarMarcaBoton(s); RestaurarBotonesSerie(); }
+            if (s != null && s.Estado == Modelos.EstadoSerie.EnCurso) { _fuenteDatos.DetenerGrabacion(); _grafica?.BorrarSerie(s.Id, true); s.Limpiar(); ActualizarTextBoxMedia(s); ActualizarMarcaBoton(s); RestaurarBotonesSerie(); }
             AplicarEstadoUI(UI.EstadoUI.Idle);
             LBL_TIME.Text = $"{SEGUNDOS_SERIE:00}s";
             _grafica?.Refrescar();
@@ -354,7 +487,7 @@ namespace WinFormsApp1
                 // The side windows are closed before Crear because they hold references to the
                 // previous project.
                 _ventanaVelas?.Close(); _ventanaAnalisis?.Close(); // un proyecto nuevo no debe heredar las vistas de otro
-                using var actualizacion = new WinFormsApp1.UI.ActualizacionVisual(this); // crear + pintar sin redibujos parciales
+                using var actualizacion = new WinFormsApp1.UI.DisposicionPorLotes(this); // crear + pintar sin redibujos parciales
                 var metodo = botavaraStripMenuItem1.Checked ? "Botavara" : "Tangones";
                 _sesion.Crear(metodo, ventana.NombreBarco, ventana.Modelo, ventana.NumeroVela, sfd.FileName);
                 // An immediate save creates the file at the chosen path, so later autosaves have a
@@ -399,7 +532,7 @@ namespace WinFormsApp1
             {
                 // Only series with samples get a chart series. The text box and button mark are
                 // updated for all series, so empty ones are reset too.
-                if (s.Muestras.Count > 0) _grafica?.CrearOActualizarSerie(s, FiltroActivo);
+                if (s.Muestras.Count > 0) _grafica?.CrearOActualizarSerie(s, FiltroActivo, esActiva: true, enCurso: false);
                 ActualizarTextBoxMedia(s);
                 ActualizarMarcaBoton(s);
             }
@@ -437,7 +570,7 @@ namespace WinFormsApp1
             if (proyecto == null) { MessageBox.Show(Servicios.Textos.NoSePudoAbrir, Servicios.Textos.TitError, MessageBoxButtons.OK, MessageBoxIcon.Error); return; }
             // Disposing this object at the end of the method closes the batched update, including
             // on the early returns.
-            using var actualizacion = new WinFormsApp1.UI.ActualizacionVisual(this); // cargar + pintar sin redibujos parciales
+            using var actualizacion = new WinFormsApp1.UI.DisposicionPorLotes(this); // cargar + pintar sin redibujos parciales
             ConfirmarEdicionActual();      // confirma el campo en edición
             _ventanaVelas?.Close(); _ventanaAnalisis?.Close(); // sus datos pertenecen al proyecto anterior
             // Pending edits are written to the previous project's path before Establecer switches

@@ -18,8 +18,8 @@ namespace WinFormsApp1.UI
         /// fonts are fields so Dispose can release them.
         /// </summary>
         private readonly TextBox _txtNombre = new TextBox();
-        private readonly TextBox _txtPais = new TextBox();
-        private readonly TextBox _txtNumero = new TextBox();
+        private readonly TextBoxConPlaceholder _txtPais = new TextBoxConPlaceholder();
+        private readonly TextBoxConPlaceholder _txtNumero = new TextBoxConPlaceholder();
         private readonly Label _lblError = new Label();
         private readonly Button _btnOk = new Button();
         private readonly Button _btnCancel = new Button();
@@ -201,8 +201,8 @@ namespace WinFormsApp1.UI
             }
         }
 
-        private void SoloLetras_KeyPress(object sender, KeyPressEventArgs e) { if (!char.IsControl(e.KeyChar) && !char.IsLetter(e.KeyChar)) e.Handled = true; }
-        private void SoloDigitos_KeyPress(object sender, KeyPressEventArgs e) { if (!char.IsControl(e.KeyChar) && !char.IsDigit(e.KeyChar)) e.Handled = true; }
+        internal static void SoloLetras_KeyPress(object sender, KeyPressEventArgs e) { if (!char.IsControl(e.KeyChar) && !char.IsLetter(e.KeyChar)) e.Handled = true; }
+        internal static void SoloDigitos_KeyPress(object sender, KeyPressEventArgs e) { if (!char.IsControl(e.KeyChar) && !char.IsDigit(e.KeyChar)) e.Handled = true; }
 
         private void OnAceptar(object sender, EventArgs e)
         {

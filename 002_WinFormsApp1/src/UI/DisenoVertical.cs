@@ -38,7 +38,7 @@ internal static class DisenoVertical
             // Nothing is redone when width, font, text and DPI are unchanged and the height hasn't
             // dropped below the last result.
             if (anterior.Ancho == ancho && ReferenceEquals(anterior.Fuente, campo.Font) &&
-                anterior.Texto == campo.Text && anterior.Dpi == campo.DeviceDpi &&
+                anterior.Texto == campo.Text && anterior.Dpi == Escalado.Dpi &&
                 campo.Height >= Math.Max(anterior.Alto, campo.PreferredHeight)) return;
             ajustando = true;
             try
@@ -59,7 +59,7 @@ internal static class DisenoVertical
                 // The height never drops below PreferredHeight.
                 alto = Math.Max(campo.PreferredHeight, alto);
                 if (campo.Height != alto) campo.Height = alto;
-                anterior = (ancho, campo.Font, campo.Text, campo.DeviceDpi, alto);
+                anterior = (ancho, campo.Font, campo.Text, Escalado.Dpi, alto);
             }
             finally
             {

@@ -12,6 +12,18 @@ internal static class Escalado
     /// </summary>
     public const float DPI_BASE = 144f;
 
+    private static readonly Lazy<int> _dpi = new(() =>
+    {
+        using Graphics pantalla = Graphics.FromHwnd(IntPtr.Zero);
+        return (int)Math.Round(pantalla.DpiX);
+    });
+
+    /// <summary>
+    /// DPI de la pantalla, leído una vez de su contexto de dispositivo: Mono no tiene
+    /// Control.DeviceDpi ni cambia el DPI de una ventana.
+    /// </summary>
+    public static int Dpi => _dpi.Value;
+
     public static void AplicarDpi(Form f, Size? diseno = null)
     {
         // When no design size is given, the current client size is used. OnLoad creates the
@@ -28,7 +40,7 @@ internal static class Escalado
     /// Without a view, a window at 144 DPI gets factor 1 and one at 96 DPI gets about 0.67.
     /// </summary>
     public static double Factor(Control c) =>
-        (c.FindForm() as FormularioBase)?.Vista?.Factor ?? c.DeviceDpi / DPI_BASE;
+        (c.FindForm() as FormularioBase)?.Vista?.Factor ?? Dpi / DPI_BASE;
 
     /// <summary>
     /// Turns a 96-DPI size into scaled units. For example, 10 px at factor 1 gives 15.

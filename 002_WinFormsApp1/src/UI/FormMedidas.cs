@@ -358,7 +358,7 @@ public class FormMedidas : FormularioBase
             Text = nombre, AutoSize = true, Font = _fuenteEtiqueta,
             ForeColor = Color.Black, BackColor = Color.Transparent
         };
-        var tb = new TextBox
+        var tb = new TextBoxConPlaceholder
         {
             Name = "TXT_" + nombre,
             Tag = nombre,

@@ -477,7 +477,7 @@ public class FormResultados : FormularioBase
             tb.BackColor = fuera ? COLOR_FUERA : Color.White;
         }
         ConfigurarSoloLectura(tb);
-        DisenoVertical.AjustarLectura(tb, autoSize: true);
+        DisenoVertical.AjustarLectura(tb, unaLineaSiCabe: true);
         return tb;
     }
 

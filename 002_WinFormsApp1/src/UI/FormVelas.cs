@@ -339,7 +339,7 @@ namespace WinFormsApp1.UI
 		private TextBox CrearCajaMedida()
 		{
 			// 00.000: dos enteros y tres decimales.
-			var tb = new TextBox
+			var tb = new TextBoxConPlaceholder
 			{
 				Width = 130, BorderStyle = BorderStyle.FixedSingle, BackColor = Color.White, Font = _fuenteMono,
 				TextAlign = HorizontalAlignment.Center, Anchor = AnchorStyles.Left, Margin = new Padding(0, 4, 0, 4),

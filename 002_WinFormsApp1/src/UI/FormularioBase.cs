@@ -18,7 +18,6 @@ public class FormularioBase : Form
     /// </summary>
     private readonly HashSet<Control> _controlesConfigurados = [];
     private readonly Dictionary<Control, EdicionCampo> _campos = [];
-    private bool _cambioDpiPendiente;
 
     /// <summary>True mientras Esc revierte el Text de un campo, para evitar
     /// confirmar ese cambio transitorio al perder el foco.</summary>
@@ -64,26 +63,6 @@ public class FormularioBase : Form
         }
         // Notification runs only after layout has been resumed.
         if (Vista is not null) NotificarCambioEscala();
-    }
-
-    protected override void OnDpiChanged(DpiChangedEventArgs e)
-    {
-        base.OnDpiChanged(e);
-        // A pending flag folds several DPI changes into one adjustment, made after the current
-        // message.
-        if (Vista is null || !IsHandleCreated || Disposing || _cambioDpiPendiente) return;
-        _cambioDpiPendiente = true;
-        BeginInvoke(() =>
-        {
-            // The flag is cleared first, so a later change can schedule again even if this
-            // adjustment throws.
-            _cambioDpiPendiente = false;
-            if (IsDisposed || Disposing) return;
-            // Encaja la ventana en el área de trabajo del monitor actual antes de
-            // reajustar la vista.
-            if (WindowState == FormWindowState.Normal) Escalado.MantenerEnAreaDeTrabajo(this);
-            Vista.Ajustar(true);
-        });
     }
 
     internal void NotificarCambioEscala()

@@ -84,7 +84,7 @@ namespace WinFormsApp1.UI
             float? grosorForzado = null)
         {
             // Si es la serie que se está escaneando en tiempo real o capturándose, no sobrescribimos sus puntos
-            if (s.Id == _serieEnCurso && (s.Estado == EstadoSerie.Vivo || s.Estado == EstadoSerie.Capturado))
+            if (s.Id == _serieEnCurso && (s.Estado == EstadoSerie.EnCurso || s.Estado == EstadoSerie.Pausada))
             {
                 // Stored samples must not replace the raw points gathered live for this series. In
                 // any other state the series is redrawn from s and live tracking ends below.

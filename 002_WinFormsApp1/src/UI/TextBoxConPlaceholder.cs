@@ -11,6 +11,19 @@ namespace WinFormsApp1.UI
         private const int WM_PRINT = 0x0317;
         private const int WM_PRINTCLIENT = 0x0318;
 
+        private string _placeholderText = "";
+
+        /// <summary>Texto de ayuda que se dibuja mientras la caja está vacía y sin foco.</summary>
+        public string PlaceholderText
+        {
+            get => _placeholderText;
+            set
+            {
+                _placeholderText = value ?? "";
+                Invalidate();
+            }
+        }
+
         protected override void WndProc(ref Message m)
         {
             // Base paints first and the hint is drawn over it after every paint message.

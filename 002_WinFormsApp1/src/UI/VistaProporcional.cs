@@ -30,7 +30,7 @@ internal sealed class VistaProporcional : Panel {
     }
 
     internal void Inicializar() {
-        int dpi = _formulario.DeviceDpi;
+        int dpi = Escalado.Dpi;
         // Until the first fit, the canvas is the reference size at the current DPI, so 96 DPI
         // gives 0.667.
         Factor = dpi / 144f;
@@ -209,7 +209,7 @@ internal sealed class VistaProporcional : Panel {
             if (_items.ContainsKey(item)) continue;
             // Items added after registration are measured when their menu opens, normalized from
             // the current DPI.
-            MedidasItem medidas = new(item, 144f / _formulario.DeviceDpi);
+            MedidasItem medidas = new(item, 144f / Escalado.Dpi);
             // Inherit the menu's stored spec when the item shows the menu's font. Reading back an
             // already scaled pixel font would scale it a second time.
             if (item.Font.Equals(menu.Font) || item.Font.Unit == GraphicsUnit.Pixel && Math.Abs(item.Font.Size - menu.Font.Size) < .01 && item.Font.FontFamily.Name == menu.Font.FontFamily.Name)
