@@ -38,7 +38,7 @@ namespace WinFormsApp1
             BTN_PLAY.Enabled = proyecto && (nuevo == EstadoUI.Idle || nuevo == EstadoUI.Pausada);
             BTN_PAUSE.Enabled = proyecto && nuevo == EstadoUI.Midiendo;
             // The trash button works on a paused series, or in Idle only when the active series is
-            // Cerrada. With no active series, serieCerrada is false.
+            // Completa. With no active series, serieCerrada is false.
             BTN_BASURA.Enabled = proyecto && (nuevo == EstadoUI.Pausada
                                            || (nuevo == EstadoUI.Idle && serieCerrada));
 
@@ -558,7 +558,7 @@ namespace WinFormsApp1
                 if (!esBotavara && EsSerieCero(serie.Id))
                     continue;
                 bool destacando = puedeSeleccionar || serie.Id == activaId;
-                // Detenida series are drawn capped and never get the explicit 1f opacity.
+                // Paused series are drawn capped and never get the explicit 1f opacity.
                 bool capeado = serie.Estado == EstadoSerie.Pausada;
                 _grafica.CrearOActualizarSerie(serie, FiltroActivo, destacando,
                     capeado, puedeSeleccionar && !capeado ? 1f : null);

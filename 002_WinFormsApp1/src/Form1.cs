@@ -63,6 +63,8 @@ namespace WinFormsApp1
             _fuenteDatos.DuracionSerie = SEGUNDOS_SERIE;
             _medicion = new Servicios.ServicioMedicion(_sesion, _fuenteDatos);
             ConfigurarStatusBar();
+            MostrarEstadoFiltro();
+            ActualizarVelaModeloStatusBar();
             ConectarLogicaEventos();
             if (_fuenteDatos is Servicios.BluetoothReal bluetooth)
             {

@@ -88,7 +88,7 @@ public class FormMedidas : FormularioBase
         foreach (var kv in _campos)
             kv.Value.Caja.Text = EntradaNumerica.Formatear(_medidas.Get(kv.Key), FormatoCampo(kv.Key));
         // A project without a density shows 1.025.
-        _cbDens!.Text = EntradaNumerica.Formatear(_proyecto.DensidadAgua ?? DENSIDAD_DEFECTO);
+        _cbDens!.Text = EntradaNumerica.Formatear(_proyecto.DensidadAgua ?? DENSIDAD_DEFECTO, "0.000");
     }
 
     private void OnAceptar(object? sender, EventArgs e)
@@ -196,7 +196,7 @@ public class FormMedidas : FormularioBase
         {
             // Two spaces separate the value from the name, and DensidadEscrita splits on the first
             // space. The custom entry has no number.
-            _cbDens.Items.Add(d == null ? nombre : EntradaNumerica.Formatear(d) + "  " + nombre);
+            _cbDens.Items.Add(d == null ? nombre : EntradaNumerica.Formatear(d, "0.000") + "  " + nombre);
         }
         foreach (var item in _cbDens.Items)
             anchoMax = Math.Max(anchoMax, TextRenderer.MeasureText(item.ToString()!, _fuenteMono).Width);
@@ -215,7 +215,7 @@ public class FormMedidas : FormularioBase
             // the empty custom text) is set afterwards through BeginInvoke.
             BeginInvoke(() =>
             {
-                if (dens != null) _cbDens.Text = EntradaNumerica.Formatear(dens);
+                if (dens != null) _cbDens.Text = EntradaNumerica.Formatear(dens, "0.000");
                 else { _cbDens.Text = ""; _cbDens.Focus(); }   // «Personalizado»: número propio
             });
         };
@@ -242,7 +242,7 @@ public class FormMedidas : FormularioBase
             RecolocarTodo();   // barco, campos y Aceptar en su sitio
             // Reduces the density text to the bare number; if it cannot be parsed it becomes
             // 1.025.
-            _cbDens!.Text = EntradaNumerica.Formatear(DensidadEscrita() ?? DENSIDAD_DEFECTO);
+            _cbDens!.Text = EntradaNumerica.Formatear(DensidadEscrita() ?? DENSIDAD_DEFECTO, "0.000");
             ActiveControl = null;   // ventana recién abierta: sin caja seleccionada
         };
         _lienzo.Layout += (s, e) => RecolocarTodo();
