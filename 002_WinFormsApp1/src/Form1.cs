@@ -71,7 +71,9 @@ namespace WinFormsApp1
                 _menuConexion = new UI.MenuConexionBluetooth(this, bluetooth);
                 menuStrip1.Items.Add(_menuConexion.Item);
             }
-            UI.Escalado.AplicarDpi(this);
+            // The designer's ClientSize at 144 dpi: InitializeComponent has already scaled the window
+            // to the screen's dpi, so ClientSize no longer gives the design size.
+            UI.Escalado.AplicarDpi(this, new Size(1260, 779));
             HandleCreated += (_, _) => _fuenteDatos.IniciarStreaming();
             Shown += (_, _) =>
             {
