@@ -38,6 +38,10 @@ public class VentanasTests
         Assert.Equal("—", Buscar<TextBox>(ventana, "TXTB_PD1E").Text);
         Assert.StartsWith("● ", Buscar<RadioButton>(ventana, "BABOR_1").Text);
         Assert.DoesNotContain("●", Buscar<RadioButton>(ventana, "ESTRIBOR_1").Text);
+        // The proportional view keeps the designed layout at any size: the results table has room.
+        ventana.ClientSize = new Size(1260, 779);
+        Application.DoEvents();
+        Assert.True(Buscar<GroupBox>(ventana, "groupBox2").Height > 0);
         ventana.Close();
     }
 
