@@ -211,7 +211,12 @@ namespace WinFormsApp1
                 // tangonesToolStripMenuItem.Checked to choose the zero reference.
                 RefrescarEstadoFueraDeRango();
                 MostrarBotonesCero(botavara);
-                if (_sesion.Proyecto is not null) _sesion.Proyecto.Metodo = botavara ? "Botavara" : "Tangones";
+                string metodo = botavara ? "Botavara" : "Tangones";
+                if (_sesion.Proyecto is not null && _sesion.Proyecto.Metodo != metodo)
+                {
+                    _sesion.Proyecto.Metodo = metodo;
+                    MarcarCambioYProgramarGuardado();
+                }
                 // The flag makes GrupoSelector_CheckedChanged skip selection handling while every
                 // button is cleared, so no series becomes active during the switch.
                 _cambiandoSeleccion = true;

@@ -27,22 +27,108 @@ public class VentanasTests
         sesion.Guardar();
 
         using var dialogos = new Dialogos();
-        using var ventana = new Form1(ruta, simulador: true);
-        ventana.Show();
-        Application.DoEvents();
+        ConVentana(ruta, ventana =>
+        {
+            Assert.Empty(dialogos.Vistos);
+            Assert.Contains(ruta, ventana.Text);
+            Assert.Equal("12.50", Buscar<TextBox>(ventana, "TXTB_W").Text);
+            Assert.Equal("3.00°", Buscar<TextBox>(ventana, "TXTB_PD1B").Text);
+            Assert.Equal("—", Buscar<TextBox>(ventana, "TXTB_PD1E").Text);
+            Assert.StartsWith("● ", Buscar<RadioButton>(ventana, "BABOR_1").Text);
+            Assert.DoesNotContain("●", Buscar<RadioButton>(ventana, "ESTRIBOR_1").Text);
+            // The proportional view keeps the designed layout at any size: the results table has room.
+            ventana.ClientSize = new Size(1260, 779);
+            Application.DoEvents();
+            Assert.True(Buscar<GroupBox>(ventana, "groupBox2").Height > 0);
+        });
+    }
 
-        Assert.Empty(dialogos.Vistos);
-        Assert.Contains(ruta, ventana.Text);
-        Assert.Equal("12.50", Buscar<TextBox>(ventana, "TXTB_W").Text);
-        Assert.Equal("3.00°", Buscar<TextBox>(ventana, "TXTB_PD1B").Text);
-        Assert.Equal("—", Buscar<TextBox>(ventana, "TXTB_PD1E").Text);
-        Assert.StartsWith("● ", Buscar<RadioButton>(ventana, "BABOR_1").Text);
-        Assert.DoesNotContain("●", Buscar<RadioButton>(ventana, "ESTRIBOR_1").Text);
-        // The proportional view keeps the designed layout at any size: the results table has room.
-        ventana.ClientSize = new Size(1260, 779);
-        Application.DoEvents();
-        Assert.True(Buscar<GroupBox>(ventana, "groupBox2").Height > 0);
-        ventana.Close();
+    private static bool Esperar(Func<bool> condicion, int ms = 10000)
+    {
+        var reloj = System.Diagnostics.Stopwatch.StartNew();
+        while (!condicion() && reloj.ElapsedMilliseconds < ms)
+        {
+            Application.DoEvents();
+            Thread.Sleep(10);
+        }
+        return condicion();
+    }
+
+    /// Abre la ventana principal con el simulador y la cierra al final aunque la prueba falle.
+    private static void ConVentana(string? ruta, Action<Form1> prueba)
+    {
+        var ventana = new Form1(ruta, simulador: true);
+        try
+        {
+            ventana.Show();
+            Application.DoEvents();
+            prueba(ventana);
+        }
+        finally
+        {
+            ventana.Close();
+            ventana.Dispose();
+        }
+    }
+
+    private static string ProyectoGuardado(string metodo = "Botavara")
+    {
+        var ruta = Path.Combine(Carpeta.Nueva(), "m.heel");
+        var sesion = new SesionProyecto();
+        sesion.Crear(metodo, "Ana", "", "ESP_7", ruta);
+        sesion.Guardar();
+        return ruta;
+    }
+
+    [Fact]
+    public void Medicion_SeriePausadaYReanudadaHastaElFinalGuardaSuMedia()
+    {
+        var ruta = ProyectoGuardado();
+        using var dialogos = new Dialogos();
+        ConVentana(ruta, ventana =>
+        {
+            var fuente = (IFuenteDatos)typeof(Form1).GetField("_fuenteDatos",
+                System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)!.GetValue(ventana)!;
+            fuente.DuracionSerie = 1;
+            var barra = Buscar<ToolStrip>(ventana, "toolStrip1");
+            var celda = Buscar<TextBox>(ventana, "TXTB_PD1E");
+
+            Buscar<RadioButton>(ventana, "ESTRIBOR_1").PerformClick();
+            barra.Items["BTN_PLAY"]!.PerformClick();
+            Assert.True(Esperar(() => fuente.TiempoGrabacion >= 0.3));
+            Assert.False(ventana.MainMenuStrip!.Items[0].Enabled);   // File, locked while measuring
+            barra.Items["BTN_PAUSE"]!.PerformClick();
+            double enPausa = fuente.TiempoGrabacion;
+            Esperar(() => false, 300);
+            Assert.Equal(enPausa, fuente.TiempoGrabacion);
+            Assert.Equal("—", celda.Text);
+
+            barra.Items["BTN_PLAY"]!.PerformClick();
+            Assert.True(Esperar(() => celda.Text != "—"));
+            Assert.True(Esperar(() => GestorProyecto.Cargar(ruta)!.Series["ESTRIBOR_1"].Media is not null));
+            var serie = GestorProyecto.Cargar(ruta)!.Series["ESTRIBOR_1"];
+            Assert.Equal(20, serie.Muestras.Count);
+            Assert.Equal(EstadoSerie.Completa, serie.Estado);
+            Assert.Equal($"{Math.Abs(serie.Media!.Value).ToString("0.00", System.Globalization.CultureInfo.InvariantCulture)}°", celda.Text);
+            Assert.StartsWith("● ", Buscar<RadioButton>(ventana, "ESTRIBOR_1").Text);
+            Assert.True(ventana.MainMenuStrip.Items[0].Enabled);
+            Assert.Empty(dialogos.Vistos);
+        });
+    }
+
+    [Fact]
+    public void Metodo_ElCambioLlegaAlArchivoPorElAutoguardado()
+    {
+        var ruta = ProyectoGuardado();
+        ConVentana(ruta, ventana =>
+        {
+            var medicion = (ToolStripMenuItem)ventana.MainMenuStrip!.Items[1];
+            var tangones = medicion.DropDownItems.OfType<ToolStripMenuItem>()
+                .SelectMany(m => m.DropDownItems.OfType<ToolStripMenuItem>()).Single(m => m.Text == Textos.MenuTangones);
+            tangones.PerformClick();
+            Assert.False(Buscar<RadioButton>(ventana, "RB_BABOR_0_1").Visible);
+            Assert.True(Esperar(() => GestorProyecto.Cargar(ruta)!.Metodo == "Tangones", 5000));
+        });
     }
 
     [Fact]
@@ -82,22 +168,22 @@ public class VentanasTests
         var idioma = Textos.Actual;
         try
         {
-            using var ventana = new Form1(simulador: true);
-            ventana.Show();
-            var menu = ventana.MainMenuStrip!.Items.OfType<ToolStripMenuItem>().Single(m => m.Text == Textos.MenuIdioma);
-            var espanol = menu.DropDownItems.OfType<ToolStripMenuItem>().Single(m => m.Text == "Español");
-            var ingles = menu.DropDownItems.OfType<ToolStripMenuItem>().Single(m => m.Text == "English");
-            using (var dialogos = new Dialogos())
+            ConVentana(null, ventana =>
             {
-                (Textos.Actual == Idioma.English ? espanol : ingles).PerformClick();
-                Assert.Single(dialogos.Vistos);
-            }
-            var elegido = idioma == Idioma.English ? Idioma.Español : Idioma.English;
-            Assert.Equal(elegido, Textos.Actual);
-            Assert.Equal(elegido.ToString(), File.ReadAllText(Path.Combine(config, "HeelMetrics", "idioma.cfg")));
-            Assert.Equal(elegido == Idioma.Español, espanol.Checked);
-            Assert.Equal(elegido == Idioma.English, ingles.Checked);
-            ventana.Close();
+                var menu = ventana.MainMenuStrip!.Items.OfType<ToolStripMenuItem>().Single(m => m.Text == Textos.MenuIdioma);
+                var espanol = menu.DropDownItems.OfType<ToolStripMenuItem>().Single(m => m.Text == "Español");
+                var ingles = menu.DropDownItems.OfType<ToolStripMenuItem>().Single(m => m.Text == "English");
+                using (var dialogos = new Dialogos())
+                {
+                    (Textos.Actual == Idioma.English ? espanol : ingles).PerformClick();
+                    Assert.Single(dialogos.Vistos);
+                }
+                var elegido = idioma == Idioma.English ? Idioma.Español : Idioma.English;
+                Assert.Equal(elegido, Textos.Actual);
+                Assert.Equal(elegido.ToString(), File.ReadAllText(Path.Combine(config, "HeelMetrics", "idioma.cfg")));
+                Assert.Equal(elegido == Idioma.Español, espanol.Checked);
+                Assert.Equal(elegido == Idioma.English, ingles.Checked);
+            });
         }
         finally
         {
