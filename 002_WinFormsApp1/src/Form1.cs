@@ -32,7 +32,7 @@ namespace WinFormsApp1
         private ToolStripButton? _btnDatosBarco;
         private readonly UI.TextBoxConPlaceholder _txtLoa = new(), _txtLcf = new();
         private ScottPlot.Plottables.Text? _txtEstribor, _txtBabor;
-        /// <summary>Barra de título propia de la ventana; null hasta que exista.</summary>
+        /// <summary>Barra de título propia de la ventana; null hasta que exista su handle.</summary>
         private Control? _barraTitulo;
 
         private readonly ToolStripStatusLabel _lblConexion = new(), _lblDispositivoConectado = new(), _lblBateria = new(),
@@ -74,7 +74,11 @@ namespace WinFormsApp1
             // The designer's ClientSize at 144 dpi: InitializeComponent has already scaled the window
             // to the screen's dpi, so ClientSize no longer gives the design size.
             UI.Escalado.AplicarDpi(this, new Size(1260, 779));
-            HandleCreated += (_, _) => _fuenteDatos.IniciarStreaming();
+            HandleCreated += (_, _) =>
+            {
+                CrearBarraTitulo();
+                _fuenteDatos.IniciarStreaming();
+            };
             Shown += (_, _) =>
             {
                 _formularioYaMostrado = true;
@@ -86,6 +90,36 @@ namespace WinFormsApp1
                 _fuenteDatos.Dispose();
                 _menuConexion?.Dispose();
             };
+        }
+
+        /// <summary>
+        /// Barra de título propia, sobre el menú: la ventana no tiene la del sistema (CreateParams).
+        /// Muestra el título de la ventana y lo sigue, y tiene los botones de minimizar y cerrar.
+        /// </summary>
+        private void CrearBarraTitulo()
+        {
+            if (_barraTitulo is not null) return;
+            var titulo = new Label { Text = Text, Dock = DockStyle.Fill, TextAlign = ContentAlignment.MiddleLeft, AutoEllipsis = true };
+            var minimizar = new Button { Name = "btnMinimizar", Text = "—", Dock = DockStyle.Right, FlatStyle = FlatStyle.Flat, TabStop = false };
+            var cerrar = new Button { Name = "btnCerrar", Text = "✕", Dock = DockStyle.Right, FlatStyle = FlatStyle.Flat, TabStop = false };
+            minimizar.FlatAppearance.BorderSize = cerrar.FlatAppearance.BorderSize = 0;
+            minimizar.Width = cerrar.Width = SystemInformation.CaptionButtonSize.Width * 2;
+            minimizar.Click += (_, _) => WindowState = FormWindowState.Minimized;
+            cerrar.Click += (_, _) => Close();
+            TextChanged += (_, _) => titulo.Text = Text;
+            var barra = new Panel
+            {
+                Name = "barraTitulo",
+                Dock = DockStyle.Top,
+                Height = SystemInformation.CaptionHeight,
+                BackColor = SystemColors.ActiveCaption,
+                ForeColor = SystemColors.ActiveCaptionText,
+            };
+            barra.Controls.AddRange([titulo, minimizar, cerrar]);
+            Controls.Add(barra);
+            // The control at the back docks first, so the bar takes the top edge above the menu.
+            barra.SendToBack();
+            _barraTitulo = barra;
         }
 
         private System.Windows.Forms.Panel EmbellecerCampoNumerico(TextBox tb, Label etiqueta, string texto, Label unidad) // rótulo + unidad alrededor del TextBox. Devuelve el wrapper que se inserta donde estaba el TextBox.

@@ -66,7 +66,7 @@ public class VentanasTests
         }
         finally
         {
-            ventana.Close();
+            if (!ventana.IsDisposed) ventana.Close();
             ventana.Dispose();
         }
     }
@@ -128,6 +128,22 @@ public class VentanasTests
             tangones.PerformClick();
             Assert.False(Buscar<RadioButton>(ventana, "RB_BABOR_0_1").Visible);
             Assert.True(Esperar(() => GestorProyecto.Cargar(ruta)!.Metodo == "Tangones", 5000));
+        });
+    }
+
+    [Fact]
+    public void BarraTitulo_SigueAlTituloDeLaVentanaYCierraElPrograma()
+    {
+        var ruta = ProyectoGuardado();
+        ConVentana(null, ventana =>
+        {
+            var titulo = Buscar<Panel>(ventana, "barraTitulo").Controls.OfType<Label>().Single();
+            Assert.Equal("HeelMetrics", titulo.Text);
+            ventana.AbrirProyectoDesdeRuta(ruta);
+            Assert.Equal(ventana.Text, titulo.Text);
+            Assert.Contains(ruta, titulo.Text);
+            Buscar<Button>(ventana, "btnCerrar").PerformClick();
+            Assert.True(ventana.IsDisposed);
         });
     }
 
