@@ -209,6 +209,32 @@ public class VentanasTests
     }
 
     [Fact]
+    public void Resultados_ExportaCsvYDatDesdeLaVentana()
+    {
+        var dir = Carpeta.Nueva();
+        using var ventana = new FormResultados(ExportadoresTests.Medido());
+        ventana.Show();
+        using (var dialogos = new Dialogos())
+        {
+            ventana.EscribirExportacion(Path.Combine(dir, "r.csv"), "csv");
+            ventana.EscribirExportacion(Path.Combine(dir, "r.dat"), "txt");
+            ventana.EscribirExportacion(dir, "csv");   // a folder cannot be written as a file
+            Assert.Equal(3, dialogos.Vistos.Count);
+            Assert.StartsWith(Textos.TitExportar + ":", dialogos.Vistos[1]);
+            Assert.StartsWith(Textos.TitError + ":", dialogos.Vistos[2]);
+        }
+        var csv = File.ReadAllLines(Path.Combine(dir, "r.csv"));
+        Assert.Equal($"{Textos.ColBarco};Ana", csv[0]);
+        Assert.Contains("W1;14.00", csv);
+        Assert.Contains("PD1;236.25;15.75;236.25;47.25;236.25;31.50", csv);
+        Assert.Contains("RM;23.33", csv);
+        Assert.Contains("LCF;4.500", csv);
+        var dat = File.ReadAllLines(Path.Combine(dir, "r.dat"));
+        Assert.Contains("PD1\t236.25\t15.75\t236.25\t47.25\t236.25\t31.50", dat);
+        Assert.Contains("FFM\t1.100", dat);
+    }
+
+    [Fact]
     public void Medidas_AceptarConservaLaDensidadConSusTresDecimales()
     {
         var p = Proyecto.Nuevo("Botavara", "Ana", "1");

@@ -85,6 +85,28 @@ public class FormResultados : FormularioBase
         ValoresActualizados?.Invoke(this, EventArgs.Empty);
     }
 
+    // ==== Exportación ====
+
+    /// <param name="formato">"csv" (punto y coma) o "txt" (tabuladores, para .dat).</param>
+    private void Exportar(string formato, string filtro)
+    {
+        // The box being edited is committed first, so a typed weight is in the exported results.
+        ConfirmarEdicionActual();
+        using var dlg = new SaveFileDialog { Filter = filtro, FileName = _proyecto.NombreBarco + "_" + Textos.SufijoResultados };
+        if (dlg.ShowDialog() != DialogResult.OK) return;
+        EscribirExportacion(dlg.FileName, formato);
+    }
+
+    internal void EscribirExportacion(string ruta, string formato)
+    {
+        try
+        {
+            File.WriteAllText(ruta, ExportadorResultados.Generar(_proyecto, _resultados, formato));
+            MessageBox.Show(Textos.ExportadoOk, Textos.TitExportar, MessageBoxButtons.OK, MessageBoxIcon.Information);
+        }
+        catch (Exception ex) { MessageBox.Show(Textos.ErrorExportar(ex.Message), Textos.TitError, MessageBoxButtons.OK, MessageBoxIcon.Error); }
+    }
+
     // ==== UI ====
 
     private void ConstruirUI()
@@ -124,6 +146,20 @@ public class FormResultados : FormularioBase
         pie.Controls.Add(host, 0, 0);
         pie.Controls.Add(botonera, 0, 1);
         Controls.Add(pie);
+        // Barra de menú con Exportar (.csv y .dat), como en la ventana de velas.
+        var menu = new MenuStrip();
+        var exportar = new ToolStripMenuItem(Textos.MenuExportar);
+        var exportarCsv = new ToolStripMenuItem(Textos.MenuExportarCsv);
+        var exportarDat = new ToolStripMenuItem(Textos.MenuExportarDat);
+        exportarCsv.Click += (_, _) => Exportar("csv", Textos.FiltroCsv);
+        exportarDat.Click += (_, _) => Exportar("txt", Textos.FiltroDat);
+        exportar.DropDownItems.Add(exportarCsv);
+        exportar.DropDownItems.Add(exportarDat);
+        menu.Items.Add(exportar);
+        MainMenuStrip = menu;
+        Controls.Add(menu);
+        // The menu docks to the top first and the body fills what remains.
+        pie.BringToFront();
         // Pairs with the SuspendLayout on raiz above, and runs after the whole tree is attached.
         raiz.ResumeLayout(false);
         CerrarConEscape = true;
