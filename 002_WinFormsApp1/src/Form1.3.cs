@@ -92,93 +92,6 @@ namespace WinFormsApp1
                 AutoSize = false,
                 TextAlign = ContentAlignment.MiddleCenter
             };
-            // X position where the unit column begins. The column is as wide as Unidades(36) or
-            // the measured unit text plus Unidades(8), whichever is larger. For example, a width
-            // of 200 with a 36 column gives 164. Math.Max keeps the result at least 1 when the box
-            // is too narrow.
-            int LargoRecortadoUnidades() => Math.Max(1, caja.ClientSize.Width
-                - Math.Max(Escalado.Unidades(this, 36), TextRenderer.MeasureText(unidad.Text, unidad.Font).Width + Escalado.Unidades(this, 8)));
-
-            void Ajustar()
-            {
-                // Keeps the border at least one pixel even if scaling rounds it to zero.
-                int borde = Math.Max(1, Escalado.Unidades(this, 1));
-                int paddingHorizontalInterior = Escalado.Unidades(this, 3);
-                int etH = etiqueta.PreferredHeight;
-                // Caption height plus text box height, a Unidades(6) gap and one border width.
-                int totalH = etH + tb.PreferredHeight
-                    + Escalado.Unidades(this, 6) + borde;
-                // Setting Height raises Layout again, which calls Ajustar again. Because of the
-                // equality checks, that second pass changes nothing and the loop stops.
-                if (caja.Height != totalH) caja.Height = totalH;
-                if (caja.MinimumSize.Height != totalH) caja.MinimumSize = new Size(0, totalH);
-                etiqueta.Location = new Point(Escalado.Unidades(this, 8), 0);
-                // The frame's top edge runs through the vertical middle of the caption.
-                // DibujarBordesEtiquetados repeats this calculation, so both must stay the same.
-                int etiquetaCentro = etH / 2;
-                int largoCycle = LargoRecortadoUnidades();
-                int altoCycle = borde;
-                interior.Padding = new Padding(paddingHorizontalInterior, 0, paddingHorizontalInterior, 0);
-                // Starts after the left border, just below the caption, and ends at the unit
-                // separator.
-                interior.Bounds = new Rectangle(
-                    altoCycle,
-                    etH + Escalado.Unidades(this, 2),
-                    Math.Max(0, largoCycle - altoCycle),
-                    tb.PreferredHeight + Math.Max(1, Escalado.Px(this, 2)));
-                // The unit label starts one pixel right of the separator and one pixel below the
-                // top line. It is two pixels shorter than the remaining space, so the separator
-                // and border stay visible. It covers the same area that the paint handler fills
-                // with fondoUnidad.
-                unidad.Bounds = new Rectangle(
-                    largoCycle + 1,
-                    etiquetaCentro + 1,
-                    Math.Max(0, caja.ClientSize.Width - largoCycle - 2),
-                    Math.Max(0, totalH - etiquetaCentro - 2));
-                caja.Invalidate();
-            }
-
-            void DibujarBordesEtiquetados(object s, PaintEventArgs e)
-            {
-                int etiquetaCentro = etiqueta.PreferredHeight / 2;
-                Rectangle r = new Rectangle(0, etiquetaCentro, caja.ClientSize.Width - 1, caja.ClientSize.Height - etiquetaCentro - 1);
-                // While the box is smaller than the caption, the rectangle is empty or negative
-                // and nothing is painted.
-                if (r.Width > 0 && r.Height > 0)
-                {
-                    // Relleno
-                    using (SolidBrush fondo = new SolidBrush(Color.White))
-                        e.Graphics.FillRectangle(fondo, r);
-
-                    int largoLimite = LargoRecortadoUnidades();
-
-                    // Carcasa de unidad sólida y recortada
-                    using (SolidBrush fondo = new SolidBrush(fondoUnidad))
-                        e.Graphics.FillRectangle(fondo, largoLimite + 1, etiquetaCentro + 1, Math.Max(0, r.Right - largoLimite - 1), Math.Max(0, r.Height - 1));
-
-                    // Separador sutil interior recortado
-                    using (Pen separador = new Pen(Color.FromArgb(212, 217, 223), 1f))
-                        e.Graphics.DrawLine(separador, largoLimite, etiquetaCentro + 1, largoLimite, r.Bottom - 1);
-
-                    // Contorno sólido y absoluto recortado
-                    using (Pen borde = new Pen(tb.Focused ? Color.FromArgb(0, 120, 215) : Color.FromArgb(180, 185, 190)))
-                    {
-                        // The path starts at the caption's left edge, goes round the box and ends
-                        // at its right edge. This leaves a gap in the top line behind the caption.
-                        // The colour depends on tb.Focused, so the focus handlers must invalidate
-                        // caja.
-                        e.Graphics.DrawLines(borde, [
-                            new Point(etiqueta.Left, etiquetaCentro),
-                            new Point(r.Left, etiquetaCentro),
-                            new Point(r.Left, r.Bottom),
-                            new Point(r.Right, r.Bottom),
-                            new Point(r.Right, etiquetaCentro),
-                            new Point(etiqueta.Right, etiquetaCentro)
-                        ]);
-                    }
-                }
-            }
-
             // Un control puede pasar por toggles de visibilidad/reparentación o layouts
             // sucesivos sin recrearse: en lugar de desenganchar y volver a enganchar
             // nuestros delegados (fácil de desincronizar con Visible=false/Dock), los
@@ -204,10 +117,10 @@ namespace WinFormsApp1
                 c.ParentChanged -= EstilizarMarcoTextBoxMinimalista;
                 c.ParentChanged += EstilizarMarcoTextBoxMinimalista;
             }
-            caja.Layout += (s, e) => Ajustar();
+            caja.Layout += (s, e) => Ajustar(caja, interior, tb, etiqueta, unidad);
             tb.Anchor = AnchorStyles.Left | AnchorStyles.Right | AnchorStyles.Top;
             VincularEnfocaParpadeo(tb);
-            caja.Paint += DibujarBordesEtiquetados;
+            caja.Paint += (s, e) => DibujarBordesEtiquetados(e, caja, tb, etiqueta, unidad, fondoUnidad);
             tb.GotFocus += (s, e) =>
             {
                 etiqueta.ForeColor = Color.FromArgb(0, 120, 215);
@@ -228,8 +141,95 @@ namespace WinFormsApp1
                 tb.SelectionStart = tb.Text.Length;
             }
 
-            Ajustar();
+            Ajustar(caja, interior, tb, etiqueta, unidad);
             return caja;
+        }
+
+        // X position where the unit column begins. The column is as wide as Unidades(36) or
+        // the measured unit text plus Unidades(8), whichever is larger. For example, a width
+        // of 200 with a 36 column gives 164. Math.Max keeps the result at least 1 when the box
+        // is too narrow.
+        private int LargoRecortadoUnidades(Panel caja, Label unidad) => Math.Max(1, caja.ClientSize.Width
+            - Math.Max(Escalado.Unidades(this, 36), TextRenderer.MeasureText(unidad.Text, unidad.Font).Width + Escalado.Unidades(this, 8)));
+
+        private void Ajustar(Panel caja, Panel interior, TextBox tb, Label etiqueta, Label unidad)
+        {
+            // Keeps the border at least one pixel even if scaling rounds it to zero.
+            int borde = Math.Max(1, Escalado.Unidades(this, 1));
+            int paddingHorizontalInterior = Escalado.Unidades(this, 3);
+            int etH = etiqueta.PreferredHeight;
+            // Caption height plus text box height, a Unidades(6) gap and one border width.
+            int totalH = etH + tb.PreferredHeight
+                + Escalado.Unidades(this, 6) + borde;
+            // Setting Height raises Layout again, which calls Ajustar again. Because of the
+            // equality checks, that second pass changes nothing and the loop stops.
+            if (caja.Height != totalH) caja.Height = totalH;
+            if (caja.MinimumSize.Height != totalH) caja.MinimumSize = new Size(0, totalH);
+            etiqueta.Location = new Point(Escalado.Unidades(this, 8), 0);
+            // The frame's top edge runs through the vertical middle of the caption.
+            // DibujarBordesEtiquetados repeats this calculation, so both must stay the same.
+            int etiquetaCentro = etH / 2;
+            int largoCycle = LargoRecortadoUnidades(caja, unidad);
+            int altoCycle = borde;
+            interior.Padding = new Padding(paddingHorizontalInterior, 0, paddingHorizontalInterior, 0);
+            // Starts after the left border, just below the caption, and ends at the unit
+            // separator.
+            interior.Bounds = new Rectangle(
+                altoCycle,
+                etH + Escalado.Unidades(this, 2),
+                Math.Max(0, largoCycle - altoCycle),
+                tb.PreferredHeight + Math.Max(1, Escalado.Px(this, 2)));
+            // The unit label starts one pixel right of the separator and one pixel below the
+            // top line. It is two pixels shorter than the remaining space, so the separator
+            // and border stay visible. It covers the same area that the paint handler fills
+            // with fondoUnidad.
+            unidad.Bounds = new Rectangle(
+                largoCycle + 1,
+                etiquetaCentro + 1,
+                Math.Max(0, caja.ClientSize.Width - largoCycle - 2),
+                Math.Max(0, totalH - etiquetaCentro - 2));
+            caja.Invalidate();
+        }
+
+        private void DibujarBordesEtiquetados(PaintEventArgs e, Panel caja, TextBox tb, Label etiqueta, Label unidad, Color fondoUnidad)
+        {
+            int etiquetaCentro = etiqueta.PreferredHeight / 2;
+            Rectangle r = new Rectangle(0, etiquetaCentro, caja.ClientSize.Width - 1, caja.ClientSize.Height - etiquetaCentro - 1);
+            // While the box is smaller than the caption, the rectangle is empty or negative
+            // and nothing is painted.
+            if (r.Width > 0 && r.Height > 0)
+            {
+                // Relleno
+                using (SolidBrush fondo = new SolidBrush(Color.White))
+                    e.Graphics.FillRectangle(fondo, r);
+
+                int largoLimite = LargoRecortadoUnidades(caja, unidad);
+
+                // Carcasa de unidad sólida y recortada
+                using (SolidBrush fondo = new SolidBrush(fondoUnidad))
+                    e.Graphics.FillRectangle(fondo, largoLimite + 1, etiquetaCentro + 1, Math.Max(0, r.Right - largoLimite - 1), Math.Max(0, r.Height - 1));
+
+                // Separador sutil interior recortado
+                using (Pen separador = new Pen(Color.FromArgb(212, 217, 223), 1f))
+                    e.Graphics.DrawLine(separador, largoLimite, etiquetaCentro + 1, largoLimite, r.Bottom - 1);
+
+                // Contorno sólido y absoluto recortado
+                using (Pen borde = new Pen(tb.Focused ? Color.FromArgb(0, 120, 215) : Color.FromArgb(180, 185, 190)))
+                {
+                    // The path starts at the caption's left edge, goes round the box and ends
+                    // at its right edge. This leaves a gap in the top line behind the caption.
+                    // The colour depends on tb.Focused, so the focus handlers must invalidate
+                    // caja.
+                    e.Graphics.DrawLines(borde, [
+                        new Point(etiqueta.Left, etiquetaCentro),
+                        new Point(r.Left, etiquetaCentro),
+                        new Point(r.Left, r.Bottom),
+                        new Point(r.Right, r.Bottom),
+                        new Point(r.Right, etiquetaCentro),
+                        new Point(etiqueta.Right, etiquetaCentro)
+                    ]);
+                }
+            }
         }
 
         private static void EnfocarTextBoxNumerico(TextBox tb)

@@ -190,61 +190,17 @@ namespace WinFormsApp1
         }
 
         /// <summary>
-        /// X donde empieza la columna de la unidad: tan ancha como 36 unidades o como su texto más 8.
+        /// Coloca rótulo, TextBox y unidad de un campo con el cálculo de Ajustar (Form1.3).
         /// </summary>
-        private int InicioUnidadCampo(Panel caja, Label unidad) => Math.Max(1, caja.ClientSize.Width
-            - Math.Max(UI.Escalado.Unidades(this, 36), TextRenderer.MeasureText(unidad.Text, unidad.Font).Width + UI.Escalado.Unidades(this, 8)));
+        private void ColocarPiezasCampo(Panel caja, Panel interior, Label etiqueta, Label unidad) =>
+            Ajustar(caja, interior, (TextBox)interior.Controls[0], etiqueta, unidad);
 
         /// <summary>
-        /// Rótulo arriba a la izquierda, sobre la línea superior del marco; debajo, el TextBox hasta la
-        /// columna de la unidad, que ocupa la derecha de la caja.
+        /// Pinta el marco de un campo con DibujarBordesEtiquetados (Form1.3): azul mientras el TextBox
+        /// tiene el foco.
         /// </summary>
-        private void ColocarPiezasCampo(Panel caja, Panel interior, Label etiqueta, Label unidad)
-        {
-            var tb = (TextBox)interior.Controls[0];
-            int borde = Math.Max(1, UI.Escalado.Unidades(this, 1));
-            int altoEtiqueta = etiqueta.PreferredHeight;
-            int alto = altoEtiqueta + tb.PreferredHeight + UI.Escalado.Unidades(this, 6) + borde;
-            // Changing Height raises Layout again; the second pass finds nothing to change.
-            if (caja.Height != alto) caja.Height = alto;
-            if (caja.MinimumSize.Height != alto) caja.MinimumSize = new Size(0, alto);
-            etiqueta.Location = new Point(UI.Escalado.Unidades(this, 8), 0);
-            int inicioUnidad = InicioUnidadCampo(caja, unidad);
-            interior.Padding = new Padding(UI.Escalado.Unidades(this, 3), 0, UI.Escalado.Unidades(this, 3), 0);
-            interior.Bounds = new Rectangle(borde, altoEtiqueta + UI.Escalado.Unidades(this, 2),
-                Math.Max(0, inicioUnidad - borde), tb.PreferredHeight + Math.Max(1, UI.Escalado.Px(this, 2)));
-            // The unit sits inside the frame, one pixel clear of the separator and of the borders.
-            int centroEtiqueta = altoEtiqueta / 2;
-            unidad.Bounds = new Rectangle(inicioUnidad + 1, centroEtiqueta + 1,
-                Math.Max(0, caja.ClientSize.Width - inicioUnidad - 2), Math.Max(0, alto - centroEtiqueta - 2));
-            caja.Invalidate();
-        }
-
-        /// <summary>
-        /// Marco de la caja, abierto detrás del rótulo, con la columna de la unidad separada; azul
-        /// mientras el TextBox tiene el foco.
-        /// </summary>
-        private void PintarMarcoCampo(PaintEventArgs e, Panel caja, TextBox tb, Label unidad, Color fondoUnidad)
-        {
-            Label etiqueta = caja.Controls.OfType<Label>().First(l => l != unidad);
-            int centroEtiqueta = etiqueta.PreferredHeight / 2;
-            var r = new Rectangle(0, centroEtiqueta, caja.ClientSize.Width - 1, caja.ClientSize.Height - centroEtiqueta - 1);
-            if (r.Width <= 0 || r.Height <= 0) return;
-            int inicioUnidad = InicioUnidadCampo(caja, unidad);
-            using (var fondo = new SolidBrush(fondoUnidad))
-                e.Graphics.FillRectangle(fondo, inicioUnidad + 1, centroEtiqueta + 1, Math.Max(0, r.Right - inicioUnidad - 1), Math.Max(0, r.Height - 1));
-            using (var separador = new Pen(Color.FromArgb(212, 217, 223)))
-                e.Graphics.DrawLine(separador, inicioUnidad, centroEtiqueta + 1, inicioUnidad, r.Bottom - 1);
-            using var marco = new Pen(tb.Focused ? Color.FromArgb(0, 120, 215) : Color.FromArgb(180, 185, 190));
-            e.Graphics.DrawLines(marco, [
-                new Point(etiqueta.Left, centroEtiqueta),
-                new Point(r.Left, centroEtiqueta),
-                new Point(r.Left, r.Bottom),
-                new Point(r.Right, r.Bottom),
-                new Point(r.Right, centroEtiqueta),
-                new Point(etiqueta.Right, centroEtiqueta)
-            ]);
-        }
+        private void PintarMarcoCampo(PaintEventArgs e, Panel caja, TextBox tb, Label unidad, Color fondoUnidad) =>
+            DibujarBordesEtiquetados(e, caja, tb, caja.Controls.OfType<Label>().First(l => l != unidad), unidad, fondoUnidad);
         protected override void WndProc(ref Message m)
         {
             // The guard is needed because this message can arrive while the window handle is being
