@@ -332,8 +332,9 @@ namespace WinFormsApp1.Servicios
             var sp = _serialPort;
             bool idle = sp == null || !sp.IsOpen;
 
-            // conectado por Bluetooth con el cable presente → pasar al cable.
-            if (!idle && !_esCableActual && _comCableCache > 0 && PuertoExiste(_comCableCache))
+            // conectado por Bluetooth con el cable presente → pasar al cable, salvo durante una
+            // grabación: se pasa en el primer ciclo tras terminarla.
+            if (!idle && !_esCableActual && !EstaGrabando && _comCableCache > 0 && PuertoExiste(_comCableCache))
             {
                 await ConectarAAsync(_comCableCache, ignorarBackoff: true, esCable: true).ConfigureAwait(false);
                 return;
@@ -426,8 +427,9 @@ namespace WinFormsApp1.Servicios
                 if (usb > 0)
                 {
                     _comCableCache = usb; // cachear para reconectar sin escanear
-                    // ya conectados por ese mismo cable: no reabrir el puerto.
-                    if (_serialPort?.IsOpen == true && _comActual == usb && _esCableActual) return;
+                    // ya conectados por ese mismo cable, o grabando: no reabrir el puerto. Tras la
+                    // grabación, el ciclo de auto-conexión pasa al cable de la cache.
+                    if (_serialPort?.IsOpen == true && (EstaGrabando || _comActual == usb && _esCableActual)) return;
                     await ConectarAAsync(usb, ignorarBackoff: true, esCable: true).ConfigureAwait(false);
                 }
                 else

@@ -57,7 +57,6 @@ internal sealed class PreferenciaBluetooth
             // The array is replaced, never mutated, so readers outside the lock see a whole
             // snapshot.
             _historial = new[] { guardado }.Concat(_historial.Where(e => e.Direccion != guardado.Direccion)).ToArray();
-            _ultimo = guardado;
             try
             {
                 Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(_ruta))!);
@@ -67,6 +66,8 @@ internal sealed class PreferenciaBluetooth
                 File.WriteAllText(temporal, System.Text.Json.JsonSerializer.Serialize(new { guardado.Direccion, guardado.Nombre, Historial = _historial }));
                 // Overwrite is true because the file usually exists already.
                 File.Move(temporal, _ruta, true);
+                // Set only once written, so after a failed write the same device saves again.
+                _ultimo = guardado;
             }
             catch (Exception)
             {
