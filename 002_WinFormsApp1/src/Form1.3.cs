@@ -117,6 +117,10 @@ namespace WinFormsApp1
                 c.ParentChanged -= EstilizarMarcoTextBoxMinimalista;
                 c.ParentChanged += EstilizarMarcoTextBoxMinimalista;
             }
+            interior.Controls.Add(tb);
+            caja.Controls.Add(etiqueta);
+            caja.Controls.Add(interior);
+            caja.Controls.Add(unidad);
             caja.Layout += (s, e) => Ajustar(caja, interior, tb, etiqueta, unidad);
             tb.Anchor = AnchorStyles.Left | AnchorStyles.Right | AnchorStyles.Top;
             VincularEnfocaParpadeo(tb);

@@ -440,10 +440,10 @@ public partial class Form1
         tb.Cursor = Cursors.Arrow;
         // Ctrl+C sobre caja sin selección = copiar contenido completo.
         // El evento KeyDown se dispara en el control enfocado, por eso
-        // hace falta interceptarlo en cada TextBox.
+        // hace falta interceptarlo en cada TextBox: solo una caja vacía cede el foco.
         tb.GotFocus += (s, e) =>
         {
-            if (tb.SelectionLength == 0)
+            if (tb.TextLength == 0)
                 tb.Parent?.Focus();
         };
 

@@ -86,6 +86,7 @@ namespace WinFormsApp1
             };
             FormClosed += (_, _) =>
             {
+                if (_hayCambiosPendientes) GuardarProyecto();   // an autosave still due is not lost
                 _fuenteDatos.DetenerStreaming();
                 _fuenteDatos.Dispose();
                 _menuConexion?.Dispose();
@@ -481,6 +482,8 @@ namespace WinFormsApp1
                 // The side windows are closed before Crear because they hold references to the
                 // previous project.
                 _ventanaVelas?.Close(); _ventanaAnalisis?.Close(); // un proyecto nuevo no debe heredar las vistas de otro
+                // As when opening a project, pending edits go to the previous project's file first.
+                if (_hayCambiosPendientes) { GuardarProyecto(); _timerAutoguardado.Stop(); _hayCambiosPendientes = false; }
                 using var actualizacion = new WinFormsApp1.UI.DisposicionPorLotes(this); // crear + pintar sin redibujos parciales
                 var metodo = botavaraStripMenuItem1.Checked ? "Botavara" : "Tangones";
                 _sesion.Crear(metodo, ventana.NombreBarco, ventana.Modelo, ventana.NumeroVela, sfd.FileName);

@@ -47,6 +47,19 @@ public class BluetoothTests
     }
 
     [Fact]
+    public void EntornoWinForms_SinVentanaNoEjecutaEnOtroHilo()
+    {
+        using var propietario = new Control();
+        var entorno = new UI.EntornoWinForms(propietario);
+        int? hilo = null;
+        Task.Run(() => entorno.Publicar(() => hilo = Environment.CurrentManagedThreadId)).Wait();
+        Assert.Null(hilo);
+        _ = propietario.Handle;
+        entorno.Publicar(() => hilo = Environment.CurrentManagedThreadId);
+        Assert.Equal(Environment.CurrentManagedThreadId, hilo);
+    }
+
+    [Fact]
     public async Task BusquedaYConexion_SinAdaptadorTerminanEnSuMensaje()
     {
         var progreso = new Progress<DispositivoSerie>(_ => Assert.Fail("no hay equipos"));

@@ -58,6 +58,20 @@ public class MedicionTests
     }
 
     [Fact]
+    public void EntradaNumerica_LaComaDelTextoCuentaComoSeparador()
+    {
+        var separador = new KeyPressEventArgs(',');
+        UI.EntradaNumerica.FiltrarTecla(separador, "1,5", 3, 0, 3, 2);
+        Assert.True(separador.Handled);
+        var decimal3 = new KeyPressEventArgs('7');
+        UI.EntradaNumerica.FiltrarTecla(decimal3, "12,34", 5, 0, 3, 2);
+        Assert.True(decimal3.Handled);
+        var entero = new KeyPressEventArgs('7');
+        UI.EntradaNumerica.FiltrarTecla(entero, "12,3", 2, 0, 3, 2);
+        Assert.False(entero.Handled);
+    }
+
+    [Fact]
     public void SinSerieActiva_LasMuestrasNoSeGuardan()
     {
         var sesion = new SesionProyecto();

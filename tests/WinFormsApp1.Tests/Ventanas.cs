@@ -1,6 +1,7 @@
 namespace WinFormsApp1.Tests;
 
-/// Cierra las ventanas modales que se abran durante una prueba y guarda sus títulos y textos.
+/// Cierra las ventanas modales que se abran durante una prueba, o las contesta con `responder`,
+/// y guarda sus títulos y textos.
 internal sealed class Dialogos : IDisposable
 {
     private readonly System.Windows.Forms.Timer _timer = new() { Interval = 50 };
@@ -8,7 +9,7 @@ internal sealed class Dialogos : IDisposable
 
     public List<string> Vistos { get; } = [];
 
-    public Dialogos()
+    public Dialogos(Action<Form>? responder = null)
     {
         _previas = Application.OpenForms.Cast<Form>().ToHashSet();
         _timer.Tick += (_, _) =>
@@ -16,7 +17,7 @@ internal sealed class Dialogos : IDisposable
             foreach (var f in Application.OpenForms.Cast<Form>().Where(f => f.Modal && !_previas.Contains(f)).ToArray())
             {
                 Vistos.Add(f.Text + ": " + string.Join(" ", Textos(f)));
-                f.Close();
+                if (responder is null) f.Close(); else { _previas.Add(f); responder(f); }
             }
         };
         _timer.Start();

@@ -34,6 +34,9 @@ public class VentanasTests
             Assert.Equal("12.50", Buscar<TextBox>(ventana, "TXTB_W").Text);
             Assert.Equal("3.00°", Buscar<TextBox>(ventana, "TXTB_PD1B").Text);
             Assert.Equal("—", Buscar<TextBox>(ventana, "TXTB_PD1E").Text);
+            var pd = Buscar<TextBox>(ventana, "TXTB_PD1B");
+            pd.Focus();
+            Assert.True(pd.Focused);   // a result box keeps the focus, so its Ctrl+C copies it
             Assert.StartsWith("● ", Buscar<RadioButton>(ventana, "BABOR_1").Text);
             Assert.DoesNotContain("●", Buscar<RadioButton>(ventana, "ESTRIBOR_1").Text);
             // The proportional view keeps the designed layout at any size: the results table has room.
@@ -128,6 +131,40 @@ public class VentanasTests
             tangones.PerformClick();
             Assert.False(Buscar<RadioButton>(ventana, "RB_BABOR_0_1").Visible);
             Assert.True(Esperar(() => GestorProyecto.Cargar(ruta)!.Metodo == "Tangones", 5000));
+        });
+    }
+
+    private static IEnumerable<T> Todos<T>(Control raiz) where T : Control =>
+        raiz.Controls.Cast<Control>().SelectMany(c => (c is T t ? new[] { t } : []).Concat(Todos<T>(c)));
+
+    [Fact]
+    public void NuevoProyectoYCierre_GuardanAntesLoPendiente()
+    {
+        var ruta = ProyectoGuardado();
+        var nueva = Path.Combine(Carpeta.Nueva(), "bea.heel");
+        ConVentana(ruta, ventana =>
+        {
+            var w = Buscar<TextBox>(ventana, "TXTB_W");
+            w.Focus();
+            w.Text = "14.5";
+            Buscar<TextBox>(ventana, "TXTB_WD").Focus();   // W confirmed: its autosave is pending
+            using var dialogos = new Dialogos(f =>
+            {
+                if (f is DialogoNuevoProyecto) Todos<TextBox>(f).First().Text = "Bea";
+                else Todos<ComboBox>(f).First(c => c.Text.EndsWith(".heel")).Text = nueva;
+                ((Button)f.AcceptButton).PerformClick();
+            });
+            ((ToolStripMenuItem)ventana.MainMenuStrip!.Items[0]).DropDownItems["nuevoToolStripMenuItem"]!.PerformClick();
+            Assert.Equal(2, dialogos.Vistos.Count);
+            Assert.Contains(nueva, ventana.Text);
+            Assert.Equal(14.5, GestorProyecto.Cargar(ruta)!.W);
+            Assert.Null(GestorProyecto.Cargar(nueva)!.W);
+
+            w.Focus();
+            w.Text = "9";
+            Buscar<TextBox>(ventana, "TXTB_WD").Focus();
+            ventana.Close();   // closing with the autosave still due
+            Assert.Equal(9, GestorProyecto.Cargar(nueva)!.W);
         });
     }
 

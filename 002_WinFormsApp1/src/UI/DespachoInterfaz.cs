@@ -42,6 +42,11 @@ internal static class DespachoInterfaz
         var completado = new TaskCompletionSource(TaskCreationOptions.RunContinuationsAsynchronously);
         using CancellationTokenRegistration registro =
             cancelacion.Register(() => completado.TrySetCanceled(cancelacion));
+        // A callback posted to a control whose handle is then destroyed never runs, so the
+        // destruction completes the task as a skipped update. A recreated handle keeps it.
+        EventHandler destruido = (_, _) => { if (!destino.RecreatingHandle) completado.TrySetResult(); };
+        destino.HandleDestroyed += destruido;
+        _ = completado.Task.ContinueWith(_ => destino.HandleDestroyed -= destruido, TaskScheduler.Default);
         try
         {
             destino.BeginInvoke(() =>

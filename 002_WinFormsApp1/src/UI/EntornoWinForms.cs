@@ -19,10 +19,11 @@ public sealed class EntornoWinForms : IEntornoConexion
         try
         {
             // Off the UI thread the action is queued with BeginInvoke; on the UI thread it runs at
-            // once. Errors from a disposed owner are swallowed, so late callbacks do nothing.
+            // once. Without a handle the thread cannot be told, so the action is dropped. Errors
+            // from a disposed owner are swallowed, so late callbacks do nothing.
             if (_propietario.IsHandleCreated && _propietario.InvokeRequired)
                 _propietario.BeginInvoke(accion);
-            else if (!_propietario.InvokeRequired)
+            else if (_propietario.IsHandleCreated)
                 accion();
         }
         catch (ObjectDisposedException)

@@ -36,10 +36,11 @@ internal static class EntradaNumerica
     {
         // Control characters such as Backspace always pass.
         if (char.IsControl(e.KeyChar)) return;
-        // A comma becomes a period, so only '.' has to be looked for in the existing text.
+        // A typed comma becomes a period. The existing text may still hold a comma, formatted or
+        // pasted, so both are looked for.
         if (e.KeyChar == ',') e.KeyChar = '.';
         if (!char.IsDigit(e.KeyChar) && e.KeyChar != '.') { e.Handled = true; return; }
-        int sep = texto.IndexOf('.');
+        int sep = texto.IndexOfAny(['.', ',']);
         // A second separator is rejected, even when a selection covers the first one.
         if (e.KeyChar == '.') { e.Handled = sep >= 0; return; }
         if (selLen > 0) return; // sustituir una selección no puede desbordar los límites

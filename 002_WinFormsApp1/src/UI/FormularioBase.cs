@@ -179,8 +179,9 @@ public class FormularioBase : Form
     // Captura Entrar y Esc de forma centralizada.
     protected override bool ProcessCmdKey(ref Message msg, Keys keyData)
     {
-        // Enter is taken only while a field has focus. Otherwise it goes on to base processing.
-        if (keyData == Keys.Enter && CampoActivo() is not null)
+        // Enter is taken only while a field has focus, and not from a multi-line box that takes
+        // Return. Otherwise it goes on to base processing.
+        if (keyData == Keys.Enter && CampoActivo() is not (null or TextBox { Multiline: true, AcceptsReturn: true }))
         {
             ConfirmarEdicionActual();
             return true;
