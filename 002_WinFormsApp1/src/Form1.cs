@@ -86,7 +86,7 @@ namespace WinFormsApp1
             };
             FormClosed += (_, _) =>
             {
-                if (_hayCambiosPendientes) GuardarProyecto();   // an autosave still due is not lost
+                GuardarCambiosPendientes();   // an autosave still due is not lost
                 _fuenteDatos.DetenerStreaming();
                 _fuenteDatos.Dispose();
                 _menuConexion?.Dispose();
@@ -483,7 +483,7 @@ namespace WinFormsApp1
                 // previous project.
                 _ventanaVelas?.Close(); _ventanaAnalisis?.Close(); // un proyecto nuevo no debe heredar las vistas de otro
                 // As when opening a project, pending edits go to the previous project's file first.
-                if (_hayCambiosPendientes) { GuardarProyecto(); _timerAutoguardado.Stop(); _hayCambiosPendientes = false; }
+                GuardarCambiosPendientes();
                 using var actualizacion = new WinFormsApp1.UI.DisposicionPorLotes(this); // crear + pintar sin redibujos parciales
                 var metodo = botavaraStripMenuItem1.Checked ? "Botavara" : "Tangones";
                 _sesion.Crear(metodo, ventana.NombreBarco, ventana.Modelo, ventana.NumeroVela, sfd.FileName);
@@ -573,11 +573,20 @@ namespace WinFormsApp1
             // Pending edits are written to the previous project's path before Establecer switches
             // the session. The timer is stopped so a later tick cannot save the old changes over
             // the newly opened file.
-            if (_hayCambiosPendientes) { GuardarProyecto(); _timerAutoguardado.Stop(); _hayCambiosPendientes = false; }
+            GuardarCambiosPendientes();
             _sesion.Establecer(proyecto, ruta);          // a partir de aquí, el proyecto vivo es este
             RecargarUIDesdeProyecto();
             AplicarEstadoUI(UI.EstadoUI.Idle);
             ActualizarTituloVentana();
+        }
+
+        /// <summary>
+        /// Writes an autosave that is still due now, and stops the timer so a later tick cannot
+        /// write the old changes over another project's file.
+        /// </summary>
+        private void GuardarCambiosPendientes()
+        {
+            if (_hayCambiosPendientes) { GuardarProyecto(); _timerAutoguardado.Stop(); _hayCambiosPendientes = false; }
         }
 
         private void MarcarCambioYProgramarGuardado()   // "proyecto sucio" + guardado diferido
